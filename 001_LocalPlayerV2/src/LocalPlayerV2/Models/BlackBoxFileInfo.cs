@@ -1,0 +1,7 @@
+namespace LocalPlayerV2.Models
+{
+    public class BlackBoxFileInfo
+    {
+        public string Path { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace LocalPlayerV2.Models
+{
+    public class BlackboxInfoEntity
+    {
+    }
+}

@@ -1,0 +1,71 @@
+namespace LocalPlayerV2.Models
+{
+    public class ChannelFileInfoEntity
+    {
+        private string _filePath;
+
+        /// <summary>
+        /// 文件的绝对路径
+        /// </summary>
+        public string FilePath
+        {
+            get { return _filePath; }
+            set { _filePath = value; }
+        }
+
+        private string _fileName;
+
+        /// <summary>
+        /// 文件名
+        /// </summary>
+        public string FileName
+        {
+            get { return _fileName; }
+            set { _fileName = value; }
+        }
+
+        private int _chnannelIndex;
+
+        /// <summary>
+        /// 通道从0开始
+        /// </summary>
+        public int ChnannelIndex
+        {
+            get { return _chnannelIndex; }
+            set { _chnannelIndex = value; }
+        }
+
+        private string _startTime;
+
+        /// <summary>
+        /// 头文件时间
+        /// </summary>
+        public string StartTime
+        {
+            get { return _startTime; }
+            set { _startTime = value; }
+        }
+
+        private string _endTime;
+
+        /// <summary>
+        /// 结束时间
+        /// </summary>
+        public string EndTime
+        {
+            get { return _endTime; }
+            set { _endTime = value; }
+        }
+
+        private int _streamType;
+
+        /// <summary>
+        /// 流媒体类型，99 视频和音频 20 视频
+        /// </summary>
+        public int StreamType
+        {
+            get { return _streamType; }
+            set { _streamType = value; }
+        }
+    }
+}

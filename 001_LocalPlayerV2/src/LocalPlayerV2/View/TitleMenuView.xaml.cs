@@ -1,0 +1,150 @@
+using LocalPlayerV2.ViewModel;
+using Sylevex.MVVM.Common;
+using Sylevex.UI;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace LocalPlayerV2.View
+{
+    /// <summary>
+    /// TitleMenuView.xaml 的交互逻辑
+    /// </summary>
+    public partial class TitleMenuView : UserControl
+    {
+        public ICommand ControlAction { get; set; }
+
+        public static readonly DependencyProperty IsMaxWindowProperty =
+            DependencyProperty.Register(
+            nameof(IsMaxWindow),
+            typeof(bool),
+            typeof(TitleMenuView),
+            new PropertyMetadata(false));
+        public bool IsMaxWindow
+        {
+            get { return (bool)GetValue(IsMaxWindowProperty); }
+            set { SetValue(IsMaxWindowProperty, value); }
+        }
+
+        public TitleMenuView()
+        {
+            InitializeComponent();
+            this.DataContext = this;
+            var languages = StaticContext.ApplicationContext.CommonSettingInfo.LanguageList;
+            LanguageNames = new ObservableCollection<LanguageInfoViewModel>();
+            foreach (var item in languages)
+            {
+                LanguageInfoViewModel languageInfoViewModel = new LanguageInfoViewModel()
+                {
+                    Check = item == StaticContext.ApplicationContext.CommonSettingInfo.Language,
+                    Name = item,
+                    ClickCommand = new BaseCommand(UpdateLanguage)
+                };
+                languageInfoViewModel.Owner = languageInfoViewModel;
+                LanguageNames.Add(languageInfoViewModel);
+            }
+        }
+
+        void UpdateLanguage(object obj)
+        {
+            var obj1 = obj as LanguageInfoViewModel;
+            if (obj1 != null)
+            {
+                if (!obj1.Check)
+                {
+                    return;
+                }
+                foreach (var item in LanguageNames)
+                {
+                    if (item != obj1)
+                    { 
+                        item.Check = false;
+                    }
+                    else
+                    {
+                        item.Check = true;
+                    }
+                }
+            }
+            StaticContext.ApplicationContext.CommonSettingInfo.Language = obj1.Name;
+            LanguageManager.LoadLanguage(obj1.Name);
+            StaticContext.BlackBoxView.UpdateAlarm();
+        }
+
+        public static readonly DependencyProperty LanguageNamesProperty =
+            DependencyProperty.Register(
+            nameof(LanguageNames),
+            typeof(ObservableCollection<LanguageInfoViewModel>),
+            typeof(TitleMenuView),
+            new PropertyMetadata(null));
+        public ObservableCollection<LanguageInfoViewModel> LanguageNames
+        {
+            get { return (ObservableCollection<LanguageInfoViewModel>)GetValue(LanguageNamesProperty); }
+            set { SetValue(LanguageNamesProperty, value); }
+        }
+
+        private void MenuItem_SubmenuOpened(object sender, RoutedEventArgs e)
+        {
+            foreach (var item in LanguageNames)
+            {
+                item.Check = item.Name == StaticContext.ApplicationContext.CommonSettingInfo.Language;
+            }
+        }
+
+        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            var menuItem = e.OriginalSource as MenuItem;
+            if (menuItem == null)
+            {
+                return;
+            }
+            if (menuItem.DataContext is LanguageInfoViewModel)
+            {
+                menuItem.IsCheckable = true;
+                menuItem.IsChecked = true;
+            }
+        }
+
+        private void PathButton_Click(object sender, RoutedEventArgs e)
+        {
+            settingMenuItem.IsSubmenuOpen = true;
+        }
+
+        private void MenuItem_Click_1(object sender, RoutedEventArgs e)
+        {
+            SettingView settingView = new SettingView(new SettingViewModel(StaticContext.ApplicationContext));
+            settingView.Owner = StaticContext.MainWindow;
+            settingView.ShowDialog();
+        }
+
+        private void menuItemOpenFile_Click(object sender, RoutedEventArgs e)
+        {
+            if (StaticContext.MainWindow is MainWindow)
+            {
+                var mainWindow = StaticContext.MainWindow as MainWindow;
+                mainWindow.VideoGrid.FileTreeGrid.OpenFile(null);
+            }
+        }
+
+        private void menuItemOpenDialog_Click(object sender, RoutedEventArgs e)
+        {
+            if (StaticContext.MainWindow is MainWindow)
+            {
+                var mainWindow = StaticContext.MainWindow as MainWindow;
+                mainWindow.VideoGrid.FileTreeGrid.OpenFolder(null);
+            }
+        }
+
+        private void Menu_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            e.Handled = true;
+        }
+
+        private void MenuItem_Click_2(object sender, RoutedEventArgs e)
+        {
+            AboutWindow aboutWindow = new AboutWindow();
+            aboutWindow.ShowDialog();
+        }
+    }
+}

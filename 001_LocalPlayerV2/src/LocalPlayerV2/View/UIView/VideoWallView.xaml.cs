@@ -1,0 +1,217 @@
+using LocalPlayerV2.Model.DataSettingInfo;
+using Sylevex.MVVM.Common;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace LocalPlayerV2.View
+{
+    /// <summary>
+    /// VideoWallView.xaml 的交互逻辑
+    /// </summary>
+    public partial class VideoWallView : UserControl
+    {
+        public VideoWallView()
+        {
+            InitializeComponent();
+
+            this.DataContext = this;
+            WallDoubleClickCommand = new BaseCommand(FullScreen);
+            VideoClipCommand = new BaseCommand(VideoClip);
+            OpenFileCommand = new BaseCommand(OpenFile);
+            OpenFileDialogCommand = new BaseCommand(OpenFileDialog);
+            CutImageClickCommand = new BaseCommand(OpenCuttedImage);
+            CutImageCloseCommand = new BaseCommand(CutImageClose);
+        }
+
+        public static readonly DependencyProperty ColumnsProperty = DependencyProperty.Register("Columns", typeof(int), typeof(VideoWallView),
+            new PropertyMetadata(1));
+
+        public static readonly DependencyProperty RowsProperty = DependencyProperty.Register("Rows", typeof(int), typeof(VideoWallView),
+            new PropertyMetadata(1));
+
+        public static readonly DependencyProperty VideoWallsProperty = DependencyProperty.Register("VideoWalls", typeof(ObservableCollection<VideoWall>), typeof(VideoWallView),
+            new PropertyMetadata());
+
+        public static readonly DependencyProperty SelectedVideoWallProperty = DependencyProperty.Register("SelectedVideoWall", typeof(VideoWall), typeof(VideoWallView),
+            new PropertyMetadata());
+
+        public static readonly DependencyProperty FullScreenWallProperty = DependencyProperty.Register("FullScreenWall", typeof(VideoWall), typeof(VideoWallView),
+            new PropertyMetadata());
+
+        public ICommand WallDoubleClickCommand { get; set; }
+        public ICommand VideoClipCommand { get; set; }
+        public ICommand OpenFileCommand { get; set; }
+        public ICommand OpenFileDialogCommand { get; set; }
+        public ICommand CutImageClickCommand { get; set; }
+        public ICommand CutImageCloseCommand { get; set; }
+
+        public ICommand DropCommand { get; set; }
+
+        public int Columns
+        {
+            get { return (int)GetValue(ColumnsProperty); }
+            set { SetValue(ColumnsProperty, value); }
+        }
+
+        public int Rows
+        {
+            get { return (int)GetValue(RowsProperty); }
+            set { SetValue(RowsProperty, value); }
+        }
+
+        public ObservableCollection<VideoWall> VideoWalls
+        {
+            get { return (ObservableCollection<VideoWall>)GetValue(VideoWallsProperty); }
+            set { SetValue(VideoWallsProperty, value); }
+        }
+        public VideoWall SelectedVideoWall
+        {
+            get { return (VideoWall)GetValue(SelectedVideoWallProperty); }
+            set
+            {
+                SetValue(SelectedVideoWallProperty, value);
+            }
+        }
+
+        public VideoWall FullScreenWall
+        {
+            get { return (VideoWall)GetValue(FullScreenWallProperty); }
+            set
+            {
+                SetValue(FullScreenWallProperty, value);
+            }
+        }
+
+        private void FullScreen(object obj)
+        {
+            VideoWall videoWall = obj as VideoWall;
+            if (videoWall != null)
+            {
+                foreach (var wall in VideoWalls)
+                {
+                    wall.IsShow = false;
+                }
+                videoWall.IsShow = true;
+            }
+            else
+            {
+                foreach (var wall in VideoWalls)
+                {
+                    wall.IsShow = true;
+                }
+            }
+            FullScreenWall = videoWall;
+        }
+
+        private void VideoClip(object obj)
+        {
+        }
+
+        private void OpenFile(object obj)
+        {
+            MainWindow.Instance.VideoGrid.FileTreeGrid.OpenFileCommand?.Execute(obj);
+        }
+
+        private void OpenFileDialog(object obj)
+        {
+            MainWindow.Instance.VideoGrid.FileTreeGrid.OpenFolderCommand?.Execute(obj);
+        }
+
+        private void OpenCuttedImage(object obj)
+        {
+            if (!(obj is VideoWall videoWall))
+                return;
+            var filepath = videoWall.CuttedImagePath;
+            if (!File.Exists(filepath))
+                return;
+            Process process = new Process
+            {
+                StartInfo =
+                {
+                    UseShellExecute = true,
+                    FileName = Path.GetDirectoryName(filepath)
+                }
+            };
+            process.Start();
+        }
+
+        private void CutImageClose(object obj)
+        {
+            if (!(obj is VideoWall videoWall))
+                return;
+            videoWall.ShowCuttedImage = false;
+        }
+
+        private void ContentControl_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            FullScreenWall = null;
+            e.Handled = false;
+        }
+
+        private void imageD3D_Drop(object sender, DragEventArgs e)
+        {
+            e.Handled = false;
+            if (!(sender is ListBoxItem listBoxItem && listBoxItem.DataContext is VideoWall other))
+                return;
+            if (!(e.Data.GetData(typeof(VideoWall)) is VideoWall videoWall))
+                return;
+            SelectedVideoWall = videoWall;
+            if (videoWall == other)
+                return;
+            //交换
+            int otherIndex = VideoWalls.IndexOf(other);
+            int videoWallIndex = VideoWalls.IndexOf(videoWall);
+            VideoWalls.Remove(other); VideoWalls.Remove(videoWall);
+            if (otherIndex < videoWallIndex)
+            {
+                VideoWalls.Insert(otherIndex, videoWall);
+                VideoWalls.Insert(videoWallIndex, other);
+            }
+            else
+            {
+                VideoWalls.Insert(videoWallIndex, other);
+                VideoWalls.Insert(otherIndex, videoWall);
+            }
+            SelectedVideoWall = videoWall;
+        }
+
+        private void imageD3D_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            e.Handled = false;
+            if (!(sender is ListBoxItem listBoxItem && listBoxItem.DataContext is VideoWall videoWall))
+                return;
+            if (e.ClickCount == 2)
+            {
+                FullScreen(videoWall); return;
+            }
+            DataObject data = new DataObject(videoWall);
+            DragDrop.DoDragDrop(listBoxItem, data, DragDropEffects.Move);
+        }
+
+        private void ListBoxItem_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            e.Handled = false;
+            if (!(sender is ListBoxItem listBoxItem && listBoxItem.DataContext is VideoWall videoWall))
+                return;
+        }
+
+        private void Storyboard_Completed(object sender, System.EventArgs e)
+        {
+
+        }
+
+        private void ContentControl_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ClickCount == 2)
+            {
+                FullScreen(null);
+            }
+            else
+                e.Handled = false;
+        }
+    }
+}

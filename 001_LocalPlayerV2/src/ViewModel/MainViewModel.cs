@@ -1,0 +1,10 @@
+namespace LocalPlayerV2.ViewModel
+{
+    internal class MainViewModel
+    {
+        public MainViewModel()
+        {
+
+        }
+    }
+}
