@@ -5,9 +5,9 @@ namespace Sylevex.UI
     using System.Windows.Media;
 
     /// <summary>
-    /// SvgButton.xaml 的交互逻辑
+    /// PathButton.xaml 的交互逻辑
     /// </summary>
-    public partial class SvgButton : Button
+    public partial class PathButton : Button
     {
 
         #region Constructor
@@ -15,7 +15,7 @@ namespace Sylevex.UI
         /// <summary>
         /// Default constructor.
         /// </summary>
-        public SvgButton()
+        public PathButton()
         {
             this.InitializeComponent();
         }
@@ -27,17 +27,17 @@ namespace Sylevex.UI
         /// <summary>
         /// Svg path
         /// </summary>
-        public string SvgPath
+        public string PathData
         {
-            get { return (string)GetValue(SvgPathProperty); }
-            set { SetValue(SvgPathProperty, value); }
+            get { return (string)GetValue(PathDataProperty); }
+            set { SetValue(PathDataProperty, value); }
         }
 
         /// <summary>
-        /// The dependency property matching SvgPath.
+        /// The dependency property matching PathData.
         /// </summary>
-        public static readonly DependencyProperty SvgPathProperty =
-            DependencyProperty.Register("SvgPath", typeof(string), typeof(SvgButton), new PropertyMetadata());
+        public static readonly DependencyProperty PathDataProperty =
+            DependencyProperty.Register("PathData", typeof(string), typeof(PathButton), new PropertyMetadata());
 
         /// <summary>
         /// SvgText
@@ -52,7 +52,7 @@ namespace Sylevex.UI
         /// the dependency property matching SvgText .
         /// </summary>
         public static readonly DependencyProperty SvgTextProperty =
-            DependencyProperty.Register("SvgText", typeof(string), typeof(SvgButton), new PropertyMetadata(""));
+            DependencyProperty.Register("SvgText", typeof(string), typeof(PathButton), new PropertyMetadata(""));
 
         /// <summary>
         /// Normal Status Brush
@@ -67,7 +67,7 @@ namespace Sylevex.UI
         /// The dependency property used to identify DefaultFillBrush.
         /// </summary>
         public static readonly DependencyProperty DefaultFillBrushProperty =
-            DependencyProperty.Register("DefaultFillBrush", typeof(Brush), typeof(SvgButton), new PropertyMetadata(Brushes.DarkGray));
+            DependencyProperty.Register("DefaultFillBrush", typeof(Brush), typeof(PathButton), new PropertyMetadata(Brushes.DarkGray));
 
         /// <summary>
         /// MouseOver Status Brush
@@ -82,7 +82,7 @@ namespace Sylevex.UI
         /// The dependency property used to identify MouseOverBrush.
         /// </summary>
         public static readonly DependencyProperty MouseOverBrushProperty =
-            DependencyProperty.Register("MouseOverBrush", typeof(Brush), typeof(SvgButton), new PropertyMetadata(Brushes.DeepSkyBlue));
+            DependencyProperty.Register("MouseOverBrush", typeof(Brush), typeof(PathButton), new PropertyMetadata(Brushes.DeepSkyBlue));
 
         /// <summary>
         /// Pressed Status Brush
@@ -97,7 +97,7 @@ namespace Sylevex.UI
         /// The dependency property used to identify IsPressedBrush.
         /// </summary>
         public static readonly DependencyProperty IsPressedBrushProperty =
-            DependencyProperty.Register("IsPressedBrush", typeof(Brush), typeof(SvgButton), new PropertyMetadata(Brushes.DodgerBlue));
+            DependencyProperty.Register("IsPressedBrush", typeof(Brush), typeof(PathButton), new PropertyMetadata(Brushes.DodgerBlue));
 
         /// <summary>
         /// Disable Status Brush
@@ -112,7 +112,7 @@ namespace Sylevex.UI
         /// The dependency property used to identify IsEnabledBrush.
         /// </summary>
         public static readonly DependencyProperty IsEnabledBrushProperty =
-            DependencyProperty.Register("IsEnabledBrush", typeof(Brush), typeof(SvgButton), new PropertyMetadata(Brushes.LightGray));
+            DependencyProperty.Register("IsEnabledBrush", typeof(Brush), typeof(PathButton), new PropertyMetadata(Brushes.LightGray));
 
         #endregion DependencyProperty
     }
