@@ -20,7 +20,8 @@ namespace Sylevex.Plugin.Contract
         LiveDevice,
         Dialog,
         File,
-        Disk
+        Disk,
+        Unknow
     }
 
     public enum ClipTaskStatus

@@ -3,6 +3,7 @@
 // Tamper check (it cannot verify a recorder's signature): RESULTCODE 2 for a type the recorder does not sign
 // (not .264/.265/.png/.jpeg/.jpg/.rbb/.smr), 3 for an empty file, 1 when the file was last written before the
 // end time its name claims (a recording is written to its end), else 0; an unreadable file answers false.
+// Channels are 0-based in the answers of OpenDir and SearchDiskDay, 1-based (as named) in GetFileInfo.
 // Clip: copies the files whose name times overlap the range (a file whose name has no times is copied whole),
 // reporting the ClipProgress JSON (CURCOPYSIZE, CURFILE, CURFILESIZE, STATE, TOTALFILE) as it goes.
 using Newtonsoft.Json;
@@ -60,12 +61,12 @@ namespace Sylevex.AvkernelCsharp
             return JsonConvert.SerializeObject(new Dictionary<string, object> { { "KEY", key }, { "RESPONSE", response } });
         }
 
-        private static string FilesResponse(string key, List<Recording> files)
+        private static string FilesResponse(string key, List<Recording> files, int channelBase = 0)
         {
             return Response(key, new Dictionary<string, object>
             {
                 { "FILECOUNT", files.Count },
-                { "CHANNEL", files.Select(p => p.Channel - 1) },
+                { "CHANNEL", files.Select(p => p.Channel - 1 + channelBase) },
                 { "WIDTH", files.Select(p => p.Width) },
                 { "HEIGHT", files.Select(p => p.Height) },
                 { "STARTTIME", files.Select(p => p.StartTime.ToString("yyyyMMddHHmmss")) },
@@ -185,7 +186,7 @@ namespace Sylevex.AvkernelCsharp
             {
                 return (false, 0, null);
             }
-            return (true, recordings.Count, FilesResponse("GETFILEINFO", recordings));
+            return (true, recordings.Count, FilesResponse("GETFILEINFO", recordings, 1));
         }
 
         public static (bool, int, string, string) CheckTamperFile(string file)
@@ -214,10 +215,11 @@ namespace Sylevex.AvkernelCsharp
         }
 
         /// <summary>
-        /// 剪辑：把与时间段相交的文件复制到目标目录
+        /// 剪辑：把与时间段相交的文件（{"PARAM":[{"CHANNEL","FILENAME"}]}）复制到目标目录
         /// </summary>
-        public static bool ClipFiles(string[] files, DateTime startTime, DateTime endTime, string targetDirectory, Action<string> progress, CancellationToken token)
+        public static bool ClipFiles(string fileJson, DateTime startTime, DateTime endTime, string targetDirectory, Action<string> progress, CancellationToken token)
         {
+            var files = Newtonsoft.Json.Linq.JObject.Parse(fileJson)["PARAM"].Select(p => (string)p["FILENAME"]);
             var selected = files.Where(p =>
             {
                 var recording = Recording.FromName(p);

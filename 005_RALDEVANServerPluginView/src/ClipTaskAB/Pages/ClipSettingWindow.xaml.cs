@@ -1,6 +1,5 @@
 using Sylevex.Plugin.Contract;
 using Sylevex.Plugin.VideoClipPlugin.ViewModel;
-using Sylevex.UI.Service;
 using System.Windows;
 using System.Windows.Input;
 
@@ -15,6 +14,7 @@ namespace Sylevex.Plugin.VideoClipPlugin.View
         {
             InitializeComponent();
             ViewModel.ClipSourceService = clipSourceService;
+            ViewModel.CloseAction = Close;
             ViewModel.SetClipSetting(clipSetting);
         }
 

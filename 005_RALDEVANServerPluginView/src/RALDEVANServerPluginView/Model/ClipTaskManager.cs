@@ -32,14 +32,14 @@ namespace Sylevex.Plugin.VideoClipPlugin
 
         private static void timerCallback(object state)
         {
-            int count = TaskQueue.Count(p => p.ClipTaskStatus == ClipTaskStatus.Processing || (p.ClipTaskStatus != ClipTaskStatus.Ready && !p.Task.IsCompleted));
+            int count = TaskQueue.Count(p => p.ClipTaskStatus == ClipTaskStatus.Executing || (p.ClipTaskStatus != ClipTaskStatus.Waiting && p.ClipTaskStatus != ClipTaskStatus.Cancel && !p.Task.IsCompleted));
             foreach (var task in TaskQueue)
             {
                 if (count >= MaxCount)
                     return;
-                if (task.ClipTaskStatus == ClipTaskStatus.Ready)
+                if (task.ClipTaskStatus == ClipTaskStatus.Waiting)
                 {
-                    task.ClipTaskStatus = ClipTaskStatus.Processing;
+                    task.ClipTaskStatus = ClipTaskStatus.Executing;
                     task.Task.Start();
                     count++;
                 }

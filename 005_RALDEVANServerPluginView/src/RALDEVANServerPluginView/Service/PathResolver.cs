@@ -32,7 +32,7 @@ namespace Sylevex.Plugin.VideoClipPlugin
                 return null;
 
             var channel = response.Channels[0];
-            return new VideoInfo() {  VideoPath = file,Channel= channel,StartTime= startTime , EndTime= endTime };
+            return new VideoInfo() {  VideoPath = file,Channel= channel,StartTime= startTime.Value , EndTime= endTime.Value };
         }
     }
 }

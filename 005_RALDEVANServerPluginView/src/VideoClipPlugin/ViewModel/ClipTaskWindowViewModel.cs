@@ -218,7 +218,7 @@ namespace Sylevex.Plugin.VideoClipPlugin.ViewModel
             var wnd = values[1] as Window;
 
             var path = vm.FilePath;
-            if (vm.SourceType == ClipSourceType.Record)
+            if (vm.SourceType == ClipSourceType.Dialog)
             {
                 path = Path.Combine(path, "record");
                 var files = Directory.GetFiles(path);
