@@ -1,5 +1,5 @@
-using LocalPlayerV2.Properties;
 using System;
+using Sylevex.Plugin.KeyToolPlugin.View;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

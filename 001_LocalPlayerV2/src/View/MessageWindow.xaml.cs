@@ -125,7 +125,7 @@ namespace LocalPlayerV2.View
         /// <param name="messageBoxButton">The message BOX button.</param>
         /// <param name="messageBoxImage">The message BOX image.</param>
         /// <returns>MessageWindowResult.</returns>
-        public static MessageWindowResult Show(string messageBoxText, string title, MessageWindowButton messageBoxButton, MessageWindowIcon messageBoxImage, bool isShowExten = false)
+        public static MessageWindowResult Show(string messageBoxText, string title, MessageWindowButton messageBoxButton = MessageWindowButton.OK, MessageWindowIcon messageBoxImage = MessageWindowIcon.Information, bool isShowExten = false)
         {
             MessageWindow window = new MessageWindow();
             window.Owner = App.Current.MainWindow;

@@ -121,7 +121,7 @@ namespace LocalPlayerV2.ViewModel
             FileTypeEnum fileType = ConverToVideoFormat(extension);
             PlaySourceViewModel playSource = new PlaySourceViewModel();
             playSource.Path = fileName;
-            playSource.SourceType = PlaySourceType.File;
+            playSource.SourceType = PlaySourceType.SingleFile;
             playSource.VideoFormat = fileType;
             playSource.DisplayName = Path.GetFileNameWithoutExtension(fileName);
             filePlaySources.Add(playSource);
@@ -153,7 +153,7 @@ namespace LocalPlayerV2.ViewModel
         {
             PlaySourceViewModel playSource = new PlaySourceViewModel();
             playSource.Path = path;
-            playSource.SourceType = PlaySourceType.Device;
+            playSource.SourceType = PlaySourceType.DeviceDirectory;
             playSource.VideoFormat = FileTypeEnum.H264;
             playSource.DisplayName = Path.GetFileNameWithoutExtension(path);
             filePlaySources.Add(playSource);
@@ -179,11 +179,11 @@ namespace LocalPlayerV2.ViewModel
         {
             if (string.Compare(fileExtension, ".mp4", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                return FileTypeEnum.MP4;
+                return FileTypeEnum.Mp4;
             }
             else if (string.Compare(fileExtension, ".avi", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                return FileTypeEnum.AVI;
+                return FileTypeEnum.Avi;
             }
             else if (string.Compare(fileExtension, ".264", StringComparison.OrdinalIgnoreCase) == 0)
             {
@@ -195,7 +195,7 @@ namespace LocalPlayerV2.ViewModel
             }
             else
             {
-                return FileTypeEnum.ELSE;
+                return FileTypeEnum.Other;
             }
         }
 

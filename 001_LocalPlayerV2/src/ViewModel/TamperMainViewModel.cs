@@ -141,7 +141,7 @@ namespace LocalPlayerV2.ViewModel
                         return;
                     }
 
-                    if (PlaySourceType.FILE == selectedVideoView.SelectedPlaySource.SourceType)
+                    if (PlaySourceType.SingleFile == selectedVideoView.SelectedPlaySource.SourceType)
                     {
                         LoadTamperFile(path);
                         VideoType = StaticContext.GetShowName("Tool_Tamper_File");
@@ -164,7 +164,7 @@ namespace LocalPlayerV2.ViewModel
         {
             switch (type)
             {
-                case PlaySourceType.DEVICE:
+                case PlaySourceType.DeviceDirectory:
                     if (!Directory.Exists(path))
                     {
                         MessageWindow.Show("MainWindow_DataNotExist_Warn", "MainWindow_Remind", MessageWindowButton.OK,
@@ -173,7 +173,7 @@ namespace LocalPlayerV2.ViewModel
                     }
                     break;
 
-                case PlaySourceType.FILE:
+                case PlaySourceType.SingleFile:
                     if (!File.Exists(path))
                     {
                         MessageWindow.Show("MainWindow_DataNotExist_Warn", "MainWindow_Remind", MessageWindowButton.OK,

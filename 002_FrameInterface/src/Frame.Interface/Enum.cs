@@ -7,7 +7,8 @@ namespace Sylevex.Frame.Interface.Enum
     {
         Stop,
         Playing,
-        Pause
+        Pause,
+        Backing
     }
 
     //////////////Frame.Interface.Enum
@@ -45,6 +46,8 @@ namespace Sylevex.Frame.Interface.Enum
         /// 硬盘-文件夹
         /// </summary>
         Disk,
+
+        None,
     }
 
     /// <summary>

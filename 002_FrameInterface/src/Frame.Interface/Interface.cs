@@ -14,6 +14,7 @@ namespace Sylevex.Frame.Interface
         Exception,
         UINoCathException,
         TaskNoCathException,
-        NoCathException
+        NoCathException,
+        LocalPlayer
     }
 }

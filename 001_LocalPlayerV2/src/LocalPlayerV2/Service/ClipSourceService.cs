@@ -7,7 +7,6 @@ using LocalPlayerV2.View;
 using LocalPlayerV2.ViewModel;
 using Sylevex.Frame.Interface.Enum;
 using Sylevex.Frame.Interface;
-using Sylevex.Frame.Interface.Model;
 
 namespace LocalPlayerV2.Service
 {
@@ -24,7 +23,7 @@ namespace LocalPlayerV2.Service
         public ClipSetting GetClipSetting()
         {
             var clipSetting = new ClipSetting();
-            clipSetting.TargetType = ClipTargetType.LocalPlayer;
+            clipSetting.TargetType = ClipTargetType.Standard;
             var mainWindow = StaticContext.MainWindow as MainWindow;
             if (mainWindow != null)
             {
@@ -36,10 +35,10 @@ namespace LocalPlayerV2.Service
                 clipSetting.VideoSourceDisplayName = source.DisplayName;
                 clipSetting.VideoSourcePath = source.Path;
                 clipSetting.SaveDirectory = StaticContext.ApplicationContext.CommonSettingInfo.ClipPath;
-                clipSetting.VideoFormat = source.VideoFormat;
+                clipSetting.VideoFormat = (ClipVideoFormat)Enum.Parse(typeof(ClipVideoFormat), source.VideoFormat.ToString(), true);
                 if (source.SourceType == PlaySourceType.SingleFile)
                 {
-                    clipSetting.SourceType = ClipSourceType.SingleFileRecord;
+                    clipSetting.SourceType = ClipSourceType.File;
                     clipSetting.Channels = null;
                     var playControlGrid = mainWindow.VideoGrid.PlayWallsGrid.PlayControlGrid;
                     var second = playControlGrid.CurrentSecond - 150;
@@ -66,13 +65,13 @@ namespace LocalPlayerV2.Service
                 }
                 else
                 {
-                    if (source.SourceType == PlaySourceType.HardDisk)
+                    if (source.SourceType == PlaySourceType.Disk)
                     {
-                        clipSetting.SourceType = ClipSourceType.DirectoryDiskRecord;
+                        clipSetting.SourceType = ClipSourceType.Disk;
                     }
-                    else if (source.SourceType == PlaySourceType.ExportDisk)
+                    else if (source.SourceType == PlaySourceType.DeviceDirectory)
                     {
-                        clipSetting.SourceType = ClipSourceType.DirectoryRecord;
+                        clipSetting.SourceType = ClipSourceType.Dialog;
                     }
                     else
                     {
@@ -197,12 +196,12 @@ namespace LocalPlayerV2.Service
         {
             switch (playSourceType)
             {
-                case PlaySourceType.ExportDisk:
-                    return ClipSourceType.DirectoryRecord;
-                case PlaySourceType.HardDisk:
-                    return ClipSourceType.DirectoryDiskRecord;
+                case PlaySourceType.DeviceDirectory:
+                    return ClipSourceType.Dialog;
+                case PlaySourceType.Disk:
+                    return ClipSourceType.Disk;
                 case PlaySourceType.SingleFile:
-                    return ClipSourceType.SingleFileRecord;
+                    return ClipSourceType.File;
                 default:
                     return ClipSourceType.Unknow;
             }
@@ -246,7 +245,7 @@ namespace LocalPlayerV2.Service
                     case PlaySourceType.SingleFile:
                         localPlayerMainView.PlaySingleFile(playSource);
                         break;
-                    case PlaySourceType.ExportDisk:
+                    case PlaySourceType.DeviceDirectory:
                         if (fileTreeGrid.VideoDates == null || fileTreeGrid.VideoDates.Count == 0)
                         {
                             return;

@@ -15,7 +15,6 @@ using LocalPlayerV2.ViewModel;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Sylevex.AvkernelCsharp;
 using Sylevex.Frame.Interface.Enum;
-using Sylevex.Frame.Interface.Struct;
 using Sylevex.MVVM.Common;
 
 namespace LocalPlayerV2.View
@@ -285,7 +284,7 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
                 ps.Add(p);
                 //判断下当前删除的文件是否正在播放
                 var currentLocalComponent = MainWindow.Instance.VideoGrid;
-                if (currentLocalComponent.CurrentPlaySource == null && p.SourceType == PlaySourceType.Device)
+                if (currentLocalComponent.CurrentPlaySource == null && p.SourceType == PlaySourceType.DeviceDirectory)
                 {
                     VideoCalendar.Visibility = Visibility.Collapsed;
                 }
@@ -297,14 +296,14 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
                         return;
                     }
                     currentLocalComponent.CurrentPlaySource.Path = "";
-                    if (currentLocalComponent.CurrentPlaySource.SourceType == PlaySourceType.Device)
+                    if (currentLocalComponent.CurrentPlaySource.SourceType == PlaySourceType.DeviceDirectory)
                     {
                         VideoCalendar.Visibility = Visibility.Collapsed;
                         currentLocalComponent.ChannelSelectGrid.Visibility = Visibility.Collapsed;
                         currentLocalComponent.BlacBoxGrid.Visibility = Visibility.Collapsed;
                     }
                 }
-                else if (p.SourceType == PlaySourceType.Device)
+                else if (p.SourceType == PlaySourceType.DeviceDirectory)
                 {
                     VideoCalendar.Visibility = Visibility.Collapsed;
                 }
@@ -383,14 +382,14 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
             }
             var fileExtension = Path.GetExtension(fileName);
             FileTypeEnum fileTypeEnum = ConverToVideoFormat(fileExtension);
-            if (fileTypeEnum == FileTypeEnum.MAX)
+            if (fileTypeEnum == FileTypeEnum.Other)
             {
                 return false;
             }
             var playsourceItem = new PlaySourceViewModel
             {
                 Path = fileName,
-                SourceType = PlaySourceType.File,
+                SourceType = PlaySourceType.SingleFile,
                 VideoFormat = fileTypeEnum,
                 DisplayName = Path.GetFileNameWithoutExtension(fileName)
             };
@@ -427,8 +426,8 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
             var playsourceItem = new PlaySourceViewModel
             {
                 Path = path,
-                SourceType = PlaySourceType.Device,
-                VideoFormat = FileTypeEnum.HWSYLEVEX_264,
+                SourceType = PlaySourceType.DeviceDirectory,
+                VideoFormat = FileTypeEnum.H264,
                 DisplayName = Path.GetFileNameWithoutExtension(path)
             };
             //如果已有直接返回
@@ -476,7 +475,7 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
             {
                 Path = path,
                 SourceType = PlaySourceType.Disk,
-                VideoFormat = FileTypeEnum.HWSYLEVEX_264,
+                VideoFormat = FileTypeEnum.H264,
                 DisplayName = deviceName.Trim('\0'),
                 VideoDays = testDevices.DateInfos?.Select(p => p.Date).ToList()
             };
@@ -501,21 +500,21 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
         {
             if (String.Compare(fileExtension, ".mp4", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                return FileTypeEnum.MP4;
+                return FileTypeEnum.Mp4;
             }
             else if (String.Compare(fileExtension, ".avi", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                return FileTypeEnum.AVI;
+                return FileTypeEnum.Avi;
             }
             else if (String.Compare(fileExtension, ".264", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                return FileTypeEnum.HWSYLEVEX_264;
+                return FileTypeEnum.H264;
             }
             else if (String.Compare(fileExtension, ".265", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                return FileTypeEnum.HWSYLEVEX_265;
+                return FileTypeEnum.H265;
             }
-            return FileTypeEnum.MAX;
+            return FileTypeEnum.Other;
         }
 
         private bool IsDevice(string path)
@@ -617,7 +616,7 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
                 return false;
             }
             CurrentPlaySource = playSourceViewModel;
-            if (playSourceViewModel.SourceType == PlaySourceType.Device)
+            if (playSourceViewModel.SourceType == PlaySourceType.DeviceDirectory)
             {
                 AnalyzeDevice(playSourceViewModel.Path);
                 VideoCalendar.Visibility = Visibility.Visible;
@@ -655,7 +654,7 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
         {
             switch (type)
             {
-                case PlaySourceType.Device:
+                case PlaySourceType.DeviceDirectory:
                     if (!Directory.Exists(path))
                     {
                         MessageWindow.Show("MainWindow_DataNotExist_Warn", "MainWindow_Remind", MessageWindowButton.OK, MessageWindowIcon.Warning);
@@ -663,7 +662,7 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
                     }
                     break;
 
-                case PlaySourceType.File:
+                case PlaySourceType.SingleFile:
                     if (!File.Exists(path))
                     {
                         MessageWindow.Show("MainWindow_DataNotExist_Warn", "MainWindow_Remind", MessageWindowButton.OK, MessageWindowIcon.Warning);
@@ -678,7 +677,7 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
             object pss = (sender as ListBoxItem)?.DataContext;
             var playSource = pss as PlaySourceViewModel;
             CurrentPlaySource = playSource;
-            if (playSource.SourceType == PlaySourceType.Device)
+            if (playSource.SourceType == PlaySourceType.DeviceDirectory)
             {
                 AnalyzeDevice(playSource.Path);
                 VideoCalendar.Visibility = Visibility.Visible;

@@ -39,3 +39,25 @@ namespace LocalPlayerV2.View
         public string Reserve { get; set; }
     }
 }
+
+namespace LocalPlayerV2.View
+{
+    /// <summary>
+    /// 密钥信息
+    /// </summary>
+    public class KeyInfo
+    {
+        public string KeyName { get; set; }
+
+        public string KeyData { get; set; }
+
+        public string KeyId { get; set; }
+
+        public int KeyType { get; set; }
+
+        /// <summary>
+        /// 单路key
+        /// </summary>
+        public bool IsSingleKey { get; set; }
+    }
+}

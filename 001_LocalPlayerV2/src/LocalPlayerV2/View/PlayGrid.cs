@@ -2,11 +2,7 @@ using LocalPlayerV2.ViewModel;
 using Newtonsoft.Json;
 using Sylevex.AvkernelCsharp;
 using Sylevex.Frame.Interface;
-using Sylevex.Frame.Interface.Common2;
-using Sylevex.Frame.Interface.DevManage;
 using Sylevex.Frame.Interface.Enum;
-using Sylevex.Frame.Interface.Model;
-using Sylevex.Frame.Interface.Plugin;
 using Sylevex.MVVM.Common;
 using Sylevex.UI;
 using System;
@@ -89,7 +85,7 @@ namespace LocalPlayerV2.View
         {
             get
             {
-                if (m_playData.SourceType == PlayFileTypeEnum.PlayFile)
+                if (m_playData.SourceType == PlayFileTypeEnum.File)
                 {
                     return 1;
                 }
@@ -138,7 +134,7 @@ namespace LocalPlayerV2.View
         {
             switch (m_playData.SourceType)
             {
-                case PlayFileTypeEnum.PlayDialog:
+                case PlayFileTypeEnum.Dialog:
                     {
                         var ret = AvkernelInterport.OpenDir(((PlayDialogModel)m_playData.PlayModel).DialogPath, true);
                         if (ret.Item1)
@@ -150,7 +146,7 @@ namespace LocalPlayerV2.View
                         }
                         break;
                     }
-                case PlayFileTypeEnum.PlayDisk:
+                case PlayFileTypeEnum.Disk:
                     {
                         var diskModel = (PlayDiskModel)m_playData.PlayModel;
                         var ret = AvkernelInterport.OpenN9MDisk2(diskModel.DialogPath, 1, 7);

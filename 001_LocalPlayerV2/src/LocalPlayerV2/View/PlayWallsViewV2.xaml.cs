@@ -20,7 +20,7 @@ using Sylevex.MVVM.Common;
 using Sylevex.Plugin.Contract;
 using Sylevex.Plugin.VideoClipPlugin;
 using Sylevex.UI;
-using static StaticContext;
+using static LocalPlayerV2.StaticContext;
 
 #endregion
 
@@ -78,13 +78,13 @@ namespace LocalPlayerV2.View
         /// </summary>
         public static readonly DependencyProperty FileTypeProperty =
             DependencyProperty.Register("FileType", typeof(FileTypeEnum), typeof(PlayWallsViewV2),
-                new PropertyMetadata(FileTypeEnum.B));
+                new PropertyMetadata(FileTypeEnum.Mp4));
 
         public FileTypeEnum FileType
         {
             get
             {
-                var state = FileTypeEnum.B;
+                var state = FileTypeEnum.Mp4;
                 Dispatcher.Invoke(new Action(() => { state = (FileTypeEnum)GetValue(FileTypeProperty); }));
                 return state;
             }
@@ -96,13 +96,13 @@ namespace LocalPlayerV2.View
         #region 播放状态
 
         public static readonly DependencyProperty PlayStateProperty = DependencyProperty.Register(
-            "PlayState", typeof(PlayStateEnum), typeof(PlayWallsViewV2), new PropertyMetadata(PlayStateEnum.None));
+            "PlayState", typeof(PlayStateEnum), typeof(PlayWallsViewV2), new PropertyMetadata(PlayStateEnum.Stop));
 
         public PlayStateEnum PlayState
         {
             get
             {
-                var state = PlayStateEnum.None;
+                var state = PlayStateEnum.Stop;
                 Dispatcher.Invoke(new Action(() => { state = (PlayStateEnum)GetValue(PlayStateProperty); }));
                 return state;
             }
@@ -110,18 +110,18 @@ namespace LocalPlayerV2.View
             {
                 Dispatcher.Invoke(new Action(() =>
                 {
-                    if (PlayState is PlayStateEnum.Play or PlayStateEnum.Pause)
+                    if (PlayState is PlayStateEnum.Playing or PlayStateEnum.Pause)
                     {
-                        if (value == PlayStateEnum.None)
+                        if (value == PlayStateEnum.Stop)
                         {
                             VideoWallGrid.Children.Clear();
                             VideoWallGrid.Children.Add(defaultView);
                         }
                     }
 
-                    if (PlayState == PlayStateEnum.None)
+                    if (PlayState == PlayStateEnum.Stop)
                     {
-                        if (value is PlayStateEnum.Play or PlayStateEnum.Pause)
+                        if (value is PlayStateEnum.Playing or PlayStateEnum.Pause)
                         {
                             VideoWallGrid.Children.Clear();
                             VideoWallGrid.Children.Add(localVideoWall);
@@ -229,14 +229,14 @@ namespace LocalPlayerV2.View
         {
             InitializeComponent();
             DataContext = this;
-            localVideoWall = new LocalVideoWall();
+            localVideoWall = new VideoWallView();
             defaultView = new DefaultView();
             VideoWallGrid.Children.Add(defaultView);
 
             m_csharpFileAvkernel = new PlaybackFileCSharpAvkernel();
             m_csharpFileAvkernel.FMsgCallbackHandle += Callback;
 
-            PlayState = PlayStateEnum.None;
+            PlayState = PlayStateEnum.Stop;
 
             PlayControlGrid.ControlAction = new BaseCommand(ControlActionFunc);
             PlayControlGrid.SeekAction = new BaseCommand(SeekActionFunc);
@@ -260,7 +260,7 @@ namespace LocalPlayerV2.View
             CancelBlackBoxTask();
 
             videoWallUserData = new VideoWallUserData();
-            videoWallUserData.PlayState = PlayStateEnum.Play;
+            videoWallUserData.PlayState = PlayStateEnum.Playing;
             videoWallUserData.VideoWallData = new Dictionary<int, VideoWall>();
 
             // Play relative hplay and user data
@@ -280,11 +280,11 @@ namespace LocalPlayerV2.View
                     channels = videoModel.Channels;
                     BlackboxManage(videoModel.BlackBoxList);
                     break;
-                case PlayFileTypeEnum.Local:
+                case PlayFileTypeEnum.File:
                     var playFileModel = (PlayFileModel)playDataSourceBase.PlayModel;
                     FileType = playFileModel.FileType;
                     break;
-                case PlayFileTypeEnum.LocalDevice:
+                case PlayFileTypeEnum.Disk:
 
                     var localDeviceModel = (PlayDiskModel)playDataSourceBase.PlayModel;
 
@@ -298,12 +298,12 @@ namespace LocalPlayerV2.View
             var isVideoClipEnable = false;
 
             // 本地文件播放时可能开启视频下载服务
-            if (PlayFileType == PlayFileTypeEnum.Local)
+            if (PlayFileType == PlayFileTypeEnum.File)
             {
                 // 本地存储含视频文件，可下载
                 // 本地存储已打开黑盒子AVI文件，可下载
                 // 本地存储已打开黑盒子Dat文件，可以下载
-                if (playDataSourceBase.FileType is FileTypeEnum.B or FileTypeEnum.A)
+                if (playDataSourceBase.FileType is FileTypeEnum.Mp4 or FileTypeEnum.Avi)
                 {
                     isVideoClipEnable = true;
                 }
@@ -316,7 +316,7 @@ namespace LocalPlayerV2.View
             }
 
             // 本地设备功能开启视频下载服务
-            if (PlayFileType == PlayFileTypeEnum.LocalDevice)
+            if (PlayFileType == PlayFileTypeEnum.Disk)
             {
                 isVideoClipEnable = true;
             }
@@ -338,7 +338,7 @@ namespace LocalPlayerV2.View
             m_csharpFileAvkernel.SetSpeed(playDataSourceBase.HPlay, PlayControlGrid.SpeedValue.Value);
 
             // 处理黑盒子数据
-            if (playDataSourceBase.SourceType == PlayFileTypeEnum.LocalDevice)
+            if (playDataSourceBase.SourceType == PlayFileTypeEnum.Disk)
             {
                 BlackboxManage(playDataSourceBase.HPlay, (PlayDiskModel)playDataSourceBase.PlayModel);
             }
@@ -353,14 +353,14 @@ namespace LocalPlayerV2.View
 
         public void PlayVideo(PlayDataSourceBase playDataSourceBase, List<int> channels, PlayCache playCache)
         {
-            if (PlayState == PlayStateEnum.Play)
+            if (PlayState == PlayStateEnum.Playing)
             {
                 PlayState = PlayStateEnum.Pause;
                 m_csharpFileAvkernel.Pause(m_lastDataSource.HPlay);
             }
-            else if (PlayState == PlayStateEnum.None)
+            else if (PlayState == PlayStateEnum.Stop)
             {
-                PlayState = PlayStateEnum.Play;
+                PlayState = PlayStateEnum.Playing;
 
                 // 这里需要设置一次key信息的播放密钥信息
                 SetKey();
@@ -374,7 +374,7 @@ namespace LocalPlayerV2.View
             }
             else
             {
-                PlayState = PlayStateEnum.Play;
+                PlayState = PlayStateEnum.Playing;
 
                 SetKey();
 
@@ -388,7 +388,7 @@ namespace LocalPlayerV2.View
         /// <param name="ticks"></param>
         public void SeekTime(long ticks)
         {
-            if (PlayState != PlayStateEnum.None)
+            if (PlayState != PlayStateEnum.Stop)
             {
                 m_csharpFileAvkernel?.Seek(m_lastDataSource.HPlay, (int)ticks);
             }
@@ -429,11 +429,11 @@ namespace LocalPlayerV2.View
         {
             CancelBlackBoxTask();
 
-            if (PlayState != PlayStateEnum.None)
+            if (PlayState != PlayStateEnum.Stop)
             {
-                PlayState = PlayStateEnum.None;
+                PlayState = PlayStateEnum.Stop;
 
-                if (PlayFileType == PlayFileTypeEnum.Local)
+                if (PlayFileType == PlayFileTypeEnum.File)
                 {
                     PlayFileType = PlayFileTypeEnum.None;
                 }
@@ -449,7 +449,7 @@ namespace LocalPlayerV2.View
                     Thread.Sleep(20);
                 }
 
-                new Action(Release).BeginInvoke(StopCallBack, userData);
+                Task.Factory.StartNew(_ => Release(), userData).ContinueWith(StopCallBack);
             }
         }
 
@@ -473,7 +473,7 @@ namespace LocalPlayerV2.View
                 var userData = (IntPtr)asyncResult.AsyncState;
                 var userDataHandle = GCHandle.FromIntPtr(userData);
                 var target = (VideoWallUserData)userDataHandle.Target;
-                target.PlayState = PlayStateEnum.None;
+                target.PlayState = PlayStateEnum.Stop;
 
                 foreach (var pair in target.VideoWallData)
                 {
@@ -583,7 +583,7 @@ namespace LocalPlayerV2.View
                                 TimeCallbackFunc(pframeConvertInfo);
 
                                 // 是文件且播放完成
-                                if (m_lastDataSource.SourceType == PlayFileTypeEnum.Local &&
+                                if (m_lastDataSource.SourceType == PlayFileTypeEnum.File &&
                                     pframeConvertInfo.Cursec >= pframeConvertInfo.TotalSec)
                                 {
                                     Reset(m_lastDataSource.HPlay, m_lastDataSource.UserData);
@@ -637,9 +637,9 @@ namespace LocalPlayerV2.View
                     if (PlayState == PlayStateEnum.Pause)
                     {
                         m_csharpFileAvkernel.Replay(m_lastDataSource.HPlay);
-                        PlayState = PlayStateEnum.Play;
+                        PlayState = PlayStateEnum.Playing;
                     }
-                    else if (PlayState == PlayStateEnum.Play)
+                    else if (PlayState == PlayStateEnum.Playing)
                     {
                         m_csharpFileAvkernel.Pause(m_lastDataSource.HPlay);
                         PlayState = PlayStateEnum.Pause;
@@ -649,7 +649,7 @@ namespace LocalPlayerV2.View
                         var lfv = MainWindow.Instance.VideoGrid;
                         if (lfv.CurrentPlaySource != null && lfv.CurrentPlaySource.Path != "")
                         {
-                            if (lfv.CurrentPlaySource.SourceType == PlaySourceType.LocalDevice)
+                            if (lfv.CurrentPlaySource.SourceType == PlaySourceType.SingleFile)
                             {
                                 lfv.PlaySingleFile(lfv.CurrentPlaySource);
                                 break;
@@ -709,7 +709,7 @@ namespace LocalPlayerV2.View
                         VideoClip = new VideoClipPlugin();
                     }
 
-                    var clipSourceService = ServiceLocator.ClipSourceService;
+                    var clipSourceService = StaticContext.ServiceLocator.ClipSourceService;
                     var clipSetting = clipSourceService?.GetClipSetting();
 
                     if (clipSetting == null)
@@ -720,8 +720,8 @@ namespace LocalPlayerV2.View
                         break;
                     }
 
-                    if (clipSetting.VideoFormat != ClipVideoFormat.AVI &&
-                        clipSetting.VideoFormat != ClipVideoFormat.Mp4)
+                    if (clipSetting.VideoFormat != ClipVideoFormat.Avi &&
+                        clipSetting.VideoFormat != ClipVideoFormat.MP4)
                     {
                         MessageWindow.Show("PluginManagerWindow_ClipVideoFormatLimit", "MainWindow_Remind",
                             MessageWindowButton.OK,
@@ -731,7 +731,7 @@ namespace LocalPlayerV2.View
 
                     ((Sylevex.Plugin.IPlugin)VideoClip).SetLanguage(ApplicationContext.CommonSettingInfo.Language);
 
-                    clipSetting.TargetType = ClipTargetType.LOCAL;
+                    clipSetting.TargetType = ClipTargetType.Standard;
                     VideoClip.ShowClipSettingWindow(StaticContext.MainWindow, clipSetting, clipSourceService);
                     break;
             }
@@ -802,7 +802,7 @@ namespace LocalPlayerV2.View
         /// <param name="obj"></param>
         private void CaptureFunc(object obj)
         {
-            if (VideoWallGrid.Children[0] is LocalVideoWall wall)
+            if (VideoWallGrid.Children[0] is VideoWallView wall)
             {
                 var videoWall = wall.SelectedVideoWall;
 
@@ -818,7 +818,7 @@ namespace LocalPlayerV2.View
                 m_csharpFileAvkernel.Screenshot(m_lastDataSource.HPlay, videoWall.WindowsIndex, imageName);
 
                 videoWall.CutImagePath = imageName;
-                videoWall.CuttedImagePath = FilePathConverterToBitmapImage(imageName);
+                videoWall.CuttedImage = FilePathConverterToBitmapImage(imageName);
 
                 videoWall.ShowCutImage();
             }
@@ -829,7 +829,7 @@ namespace LocalPlayerV2.View
 
         #region Member variables
 
-        private LocalVideoWall localVideoWall;
+        private VideoWallView localVideoWall;
 
         private DefaultView defaultView;
 

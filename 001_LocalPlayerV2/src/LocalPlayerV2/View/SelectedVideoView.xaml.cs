@@ -42,8 +42,8 @@ namespace LocalPlayerV2.View
         public SelectedVideoView()
         {
             InitializeComponent();
-            FilePlaySources = StaticContext.PlaySorceList?.Where(p => p.SourceType == PlaySourceType.Dialog && Directory.Exists(p.Path) || 
-            p.SourceType == PlaySourceType.File && File.Exists(p.Path) && (p.VideoFormat == FileTypeEnum.PS ||p.VideoFormat== FileTypeEnum.TS) ).ToList();
+            FilePlaySources = StaticContext.PlaySorceList?.Where(p => p.SourceType == PlaySourceType.DeviceDirectory && Directory.Exists(p.Path) || 
+            p.SourceType == PlaySourceType.SingleFile && File.Exists(p.Path) && (p.VideoFormat == FileTypeEnum.H264 ||p.VideoFormat== FileTypeEnum.H265) ).ToList();
         }
 
         private void PathButton_Click(object sender, RoutedEventArgs e)

@@ -1,4 +1,3 @@
-using LocalPlayerV2.Properties;
 using Sylevex.MVVM.Common;
 using System;
 using System.Windows.Media;
@@ -86,6 +85,31 @@ namespace LocalPlayerV2.View
                 SetValue(ref cuttedImagePath, value);
             }
         }
+
+        /// <summary>
+        /// 截图路径
+        /// </summary>
+        public string CutImagePath
+        {
+            get { return CuttedImagePath; }
+            set { CuttedImagePath = value; }
+        }
+
+        private ImageSource cuttedImage;
+
+        /// <summary>
+        /// 截图预览
+        /// </summary>
+        public ImageSource CuttedImage
+        {
+            get { return cuttedImage; }
+            set { SetValue(ref cuttedImage, value); }
+        }
+
+        /// <summary>
+        /// 播放内核的窗口序号
+        /// </summary>
+        public int WindowsIndex { get; set; }
 
         private bool showCuttedImage;
 

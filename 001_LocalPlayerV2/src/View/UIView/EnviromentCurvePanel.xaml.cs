@@ -1,4 +1,3 @@
-using LocalPlayerV2.Base;
 using LocalPlayerV2.ViewModel;
 using System;
 using System.Collections.Generic;

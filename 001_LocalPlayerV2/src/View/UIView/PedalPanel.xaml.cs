@@ -1,6 +1,4 @@
-using LocalPlayerV2.Base;
 using LocalPlayerV2.ViewModel;
-using Sylevex.UI.Converters;
 using System;
 using System.Collections.Generic;
 using System.Linq;

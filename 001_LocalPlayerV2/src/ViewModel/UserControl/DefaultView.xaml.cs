@@ -1,5 +1,4 @@
 using Sylevex.MVVM.Common;
-using LocalPlayerV2.View.TabView;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -1,7 +1,6 @@
 #region using
 
 using GMap.NET;
-using GMap.NET.WindowsPresentation;
 using LocalPlayerV2.Models;
 using LocalPlayerV2.ViewModel;
 using Sylevex.AvkernelCsharp;
@@ -119,7 +118,7 @@ namespace LocalPlayerV2.View
         private void VideoStoped(object obj)
         {
             //需要显示通道选择面板
-            if (PlayWallsGrid.PlayFileType == PlayFileTypeEnum.Disk || PlayWallsGrid.PlayFileType == PlayFileTypeEnum.Device)
+            if (PlayWallsGrid.PlayFileType == PlayFileTypeEnum.Disk || PlayWallsGrid.PlayFileType == PlayFileTypeEnum.Dialog)
             {
                 ChannelSelectGrid.Visibility = Visibility.Visible;
             }
@@ -198,10 +197,10 @@ namespace LocalPlayerV2.View
 
             switch (ChannelSelectGrid.PlaySourceType)
             {
-                case PlaySourceType.LocalDevice:
+                case PlaySourceType.DeviceDirectory:
                     //本地设备
                     {
-                        playSource.SourceType = PlayFileTypeEnum.Device;
+                        playSource.SourceType = PlayFileTypeEnum.Dialog;
                         playSource.PlayModel = new PlayDialogModel(deviceDateInfo.DatePath)
                         {
                             Channels = checkedChannels?.Select(p => p.Channel).ToList(),
@@ -212,7 +211,7 @@ namespace LocalPlayerV2.View
                         break;
                     }
 
-                case PlaySourceType.LocalDisk:
+                case PlaySourceType.Disk:
                     {
                         playSource.SourceType = PlayFileTypeEnum.Disk;
 
@@ -231,7 +230,7 @@ namespace LocalPlayerV2.View
 
                         break;
                     }
-                case PlaySourceType.LocalFile:
+                case PlaySourceType.SingleFile:
                     {
                         return;
                     }
@@ -313,7 +312,7 @@ namespace LocalPlayerV2.View
 
             switch (e.SourceType)
             {
-                case PlaySourceType.LocalFile:
+                case PlaySourceType.SingleFile:
                     break;
                 default:
                     return;
@@ -355,7 +354,7 @@ namespace LocalPlayerV2.View
             List<ChannelInfo> channelInfos = null;
             switch (playSourceItem.SourceType)
             {
-                case PlaySourceType.LocalDevice:
+                case PlaySourceType.DeviceDirectory:
                     {
                         var devicePlaySource = DeviceDirectoryPlaySource.CreatFromPath(playSourceItem.Path);
                         deviceDateInfo =
@@ -370,7 +369,7 @@ namespace LocalPlayerV2.View
                         break;
                     }
 
-                case PlaySourceType.LocalDisk:
+                case PlaySourceType.Disk:
                     {
                         var devicePlaySource = new DiskPlaybackCSharpAvkernel();
                         var handle = (devicePlaySource as IDiskPlaybackCsharpAvkernel)!.OpenN9MDisk2(playSourceItem.Path)
@@ -382,7 +381,7 @@ namespace LocalPlayerV2.View
                         break;
                     }
 
-                case PlaySourceType.LocalFile:
+                case PlaySourceType.SingleFile:
                     {
                         return;
                     }
@@ -446,7 +445,7 @@ namespace LocalPlayerV2.View
         private void BlackBoxComplete(int state, BlackBox blackBox)
         {
             //处理数据显示在画面上
-            new Action(() =>
+            System.Threading.Tasks.Task.Run(() =>
             {
                 lock (m_balckBoxObj) //如果发生当数据重新获取时需要刷新页面控件 需加此锁
                 {
@@ -456,7 +455,7 @@ namespace LocalPlayerV2.View
                     //LoadGPSLine 会移动地图焦点到轨迹上第一个点位，需要稍后加载
                     LoadGPSLines(blackBox.Data.GpsItems);
                 }
-            }).BeginInvoke(null, null);
+            });
         }
 
         /// <summary>
@@ -559,7 +558,7 @@ namespace LocalPlayerV2.View
         /// <param name="e"></param>
         private void PlayWallsGrid_CurrentTimeChanged(object sender, DateTime e)
         {
-            if (PlayWallsGrid.PlayFileType == PlayFileTypeEnum.Disk || PlayWallsGrid.PlayFileType == PlayFileTypeEnum.Device)
+            if (PlayWallsGrid.PlayFileType == PlayFileTypeEnum.Disk || PlayWallsGrid.PlayFileType == PlayFileTypeEnum.Dialog)
             {
                 BlacBoxGrid.SetTime(e);
                 BlacBoxGrid.ScrollCenterToTime(e);

@@ -1,6 +1,5 @@
 using GMap.NET;
 using GMap.NET.MapProviders;
-using GMap.NET.WindowsPresentation;
 using Welvilia.Map;
 using Sylevex.MVVM.Common;
 using System;

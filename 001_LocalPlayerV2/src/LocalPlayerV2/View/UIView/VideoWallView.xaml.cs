@@ -1,11 +1,14 @@
-using LocalPlayerV2.Model.DataSettingInfo;
 using Sylevex.MVVM.Common;
+using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Interop;
 
 namespace LocalPlayerV2.View
 {
@@ -84,6 +87,62 @@ namespace LocalPlayerV2.View
             {
                 SetValue(FullScreenWallProperty, value);
             }
+        }
+
+        /// <summary>
+        /// 播放句柄
+        /// </summary>
+        public IntPtr HPlay { get; set; }
+
+        /// <summary>
+        /// 按当前页加载画面
+        /// </summary>
+        public void LoadChannel(int pageChannels, int currentPage)
+        {
+            Dispose();
+            Columns = (int)Math.Ceiling(Math.Sqrt(pageChannels));
+            Rows = (int)Math.Ceiling(pageChannels * 1.0 / Math.Max(Columns, 1));
+            VideoWalls = new ObservableCollection<VideoWall>(Enumerable.Range(currentPage * pageChannels, pageChannels)
+                .Select(p => new VideoWall(p) { WindowsIndex = p }));
+            SelectedVideoWall = VideoWalls.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// 每个通道的播放窗口
+        /// </summary>
+        public IntPtr[] GetHwds(List<int> channels)
+        {
+            var window = Window.GetWindow(this);
+            var hwnd = window == null ? IntPtr.Zero : new WindowInteropHelper(window).Handle;
+            return channels.Select(p => hwnd).ToArray();
+        }
+
+        /// <summary>
+        /// 在通道画面上显示信息
+        /// </summary>
+        public void SetMessage(int windowsIndex, string message)
+        {
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                var wall = VideoWalls?.FirstOrDefault(p => p.WindowsIndex == windowsIndex);
+                if (wall != null)
+                {
+                    wall.Message = message;
+                }
+            }));
+        }
+
+        public void Dispose()
+        {
+            if (VideoWalls != null)
+            {
+                foreach (var wall in VideoWalls)
+                {
+                    wall.Dispose();
+                }
+            }
+            FullScreenWall = null;
+            VideoWalls = null;
         }
 
         private void FullScreen(object obj)
