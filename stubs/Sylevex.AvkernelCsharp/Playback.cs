@@ -3,7 +3,8 @@
 // the position by the speed (8, 4, 2, 1 times; -2 and -4 for 1/2 and 1/4) and raises FMsgCallbackHandle with
 // AVK_NOTIFY_DATA and the FRAMEINFO JSON (Cursec, Time, TotalSec) as an ANSI string in pBuf, then AVK_NOTIFY_END at the end.
 // Folder and disk: Cursec is the second of the day, TotalSec 86400. Single file: its name's times when it has them,
-// else its last write time and one second per 256 KiB. Screenshot writes a blank PNG of the channel's resolution.
+// else its last write time and one second per 256 KiB. Windows are numbered as the played channels are listed
+// (VIDEOPROPERTY's Channel, Screenshot's window index). Screenshot writes a blank PNG of the channel's resolution.
 using Newtonsoft.Json;
 using Sylevex.Frame.Interface;
 using Sylevex.Frame.Interface.Enum;
@@ -73,6 +74,11 @@ namespace Sylevex.AvkernelCsharp
     {
         public List<Recording> Files { get; set; }
 
+        /// <summary>
+        /// 播放的通道，按窗口序号
+        /// </summary>
+        public List<int> Channels { get; set; }
+
         public DateTime Origin { get; set; }
 
         public double Position { get; set; }
@@ -106,10 +112,12 @@ namespace Sylevex.AvkernelCsharp
             switch (source.PlayModel)
             {
                 case PlayDialogModel dialog:
+                    state.Channels = dialog.Channels;
                     state.Files = Recording.InDateFolder(dialog.DialogPath).Where(p => dialog.Channels.Contains(p.Channel)).ToList();
                     StartAt(state, dialog.StartTime);
                     break;
                 case PlayDiskModel disk:
+                    state.Channels = disk.Channels;
                     Recording.DateFolders(disk.DialogPath).TryGetValue(disk.Date.Date, out string datePath);
                     state.Files = datePath == null ? new List<Recording>() : Recording.InDateFolder(datePath).Where(p => disk.Channels.Contains(p.Channel)).ToList();
                     StartAt(state, disk.StartTime);
@@ -122,6 +130,7 @@ namespace Sylevex.AvkernelCsharp
                         recording = new Recording { Path = file.FilePath, Channel = 1, StartTime = info.LastWriteTime, EndTime = info.LastWriteTime.AddSeconds(Math.Max(1, info.Length / 262144)), Width = 1920, Height = 1080 };
                     }
                     state.Files = recording == null ? new List<Recording>() : new List<Recording> { recording };
+                    state.Channels = state.Files.Select(p => p.Channel).ToList();
                     state.Origin = recording?.StartTime ?? DateTime.Now;
                     state.TotalSec = recording == null ? 0 : (long)(recording.EndTime - recording.StartTime).TotalSeconds;
                     state.End = state.TotalSec;
@@ -132,7 +141,7 @@ namespace Sylevex.AvkernelCsharp
             var handle = AvkernelInterport.NewHandle(state);
             foreach (var file in state.Files.GroupBy(p => p.Channel).Select(p => p.First()))
             {
-                Notify(state, "VIDEOPROPERTY", new { Channel = file.Channel - 1, file.Width, file.Height, FrameRate = 25 });
+                Notify(state, "VIDEOPROPERTY", new { Channel = state.Channels.IndexOf(file.Channel), file.Width, file.Height, FrameRate = 25 });
             }
             state.Timer = new Timer(_ => Tick(handle), null, 1000, 1000);
             return handle;
@@ -272,7 +281,7 @@ namespace Sylevex.AvkernelCsharp
             {
                 return -1;
             }
-            var file = state.Files.Where(p => p.Channel - 1 == windowIndex).FirstOrDefault() ?? state.Files.FirstOrDefault();
+            var file = state.Files.FirstOrDefault(p => p.Channel == state.Channels.ElementAtOrDefault(windowIndex)) ?? state.Files.FirstOrDefault();
             int width = file?.Width ?? 704;
             int height = file?.Height ?? 576;
             var bitmap = System.Windows.Media.Imaging.BitmapSource.Create(width, height, 96, 96, System.Windows.Media.PixelFormats.Gray8, null, new byte[width * height], width);

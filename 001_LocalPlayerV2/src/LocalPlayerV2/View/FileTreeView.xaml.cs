@@ -834,4 +834,20 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
             }
         }
     }
+
+    /// <summary>
+    /// 日期是否在日期列表中（日历上标出有录像或黑匣子数据的日期）
+    /// </summary>
+    public class DateInListConverter : System.Windows.Data.IMultiValueConverter
+    {
+        public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return values[0] is DateTime date && values[1] is IList<DateTime> dates && dates.Contains(date);
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
 }

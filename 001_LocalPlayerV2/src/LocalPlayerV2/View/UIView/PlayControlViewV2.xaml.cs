@@ -181,6 +181,21 @@ namespace LocalPlayerV2.View
             SetPlaySpeedAction?.Execute(keyValue.Value);
         }
 
+        private void ControlButton_Click(object sender, RoutedEventArgs e)
+        {
+            ControlAction?.Execute(((FrameworkElement)sender).Tag);
+        }
+
+        private void CaptureButton_Click(object sender, RoutedEventArgs e)
+        {
+            CaptureCommand?.Execute(null);
+        }
+
+        private void listBoxSpeed_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            SetPlaySpeed?.Execute(listBoxSpeed.SelectedItem);
+        }
+
         private void slider1_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             SeekAction?.Execute(CurrentSecond);
