@@ -140,8 +140,8 @@ namespace LocalPlayerV2.View
                 window.MessageInfo.Visibility = Visibility.Visible;
             }
 
-            window.MessageBoxText = messageBoxText;
-            window.Title = title;
+            window.MessageBoxText = StaticContext.GetShowName(messageBoxText);
+            window.Title = StaticContext.GetShowName(title);
             switch (messageBoxImage)
             {
                 case MessageWindowIcon.Error:

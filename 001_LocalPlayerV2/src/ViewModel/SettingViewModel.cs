@@ -260,6 +260,7 @@ namespace LocalPlayerV2.ViewModel
 
             LanauageToExcel = new BaseCommand(LanauageToExcelFunc);
             ExcelGoLanauage = new BaseCommand(ExcelGoLanauageFunc);
+            LanguageManager.LanguageChanged += LanguageManager_LanguageChanged;
 
             UpdateSelect();
         }
@@ -300,6 +301,7 @@ namespace LocalPlayerV2.ViewModel
                                KeyName = item.KeyName,
                                KeyType = item.KeyType,
                                KeyId = item.KeyId,
+                               IsSingleKey = item.IsSingleKey,
                            });
                     }
                 }
@@ -321,12 +323,12 @@ namespace LocalPlayerV2.ViewModel
 
                 m_aplicationContext.CommonSettingInfo.TemperatureMode = _temperatureMode.Value;
                 LanguageManager.LoadLanguage(_language);
-                LanguageManager.LanguageChanged += LanguageManager_LanguageChanged;
                 MapView.UpdateLanguageType();
                 MapView.UpdateMap();
                 StaticContext.EnviromentCurvePanel.UpdateData();
 
                 StaticContext.BlackBoxView.UpdateAlarm();
+                m_aplicationContext.Save();
 
                 SaveEndHanle?.Execute(null);
             }
@@ -436,7 +438,11 @@ namespace LocalPlayerV2.ViewModel
                 foreach (var item in languageList)
                 {
                     //读取内存的语言文件
-                    Dictionary<string, string> dict1 = LanguageManager.LoadLanguageIni(item);
+                    Dictionary<string, string> dict1 = LanguageManager.GetLanguageManagerKeyValues(item).ToDictionary(p => p.key, p => p.value);
+                    foreach (var iniItem in LanguageManager.LoadLanguageIni(item))
+                    {
+                        dict1[iniItem.Key] = iniItem.Value;
+                    }
                     foreach (var dictItem in dict1)
                     {
                         if (keyLanauageDict.ContainsKey(dictItem.Key))

@@ -88,6 +88,7 @@ namespace LocalPlayerV2.View
                                 keyInfo.KeyData = keyModel.KeyData;
                                 keyInfo.KeyId = keyModel.KeyIndex;
                                 keyInfo.KeyType = keyModel.Type;
+                                keyInfo.IsSingleKey = true;
 
                                 m_keyInfos.Add(keyInfo);
 
@@ -100,6 +101,7 @@ namespace LocalPlayerV2.View
                             keyInfo.KeyData = keyModel.KeyData;
                             keyInfo.KeyId = keyModel.KeyIndex;
                             keyInfo.KeyType = keyModel.Type;
+                            keyInfo.IsSingleKey = true;
 
                             m_keyInfos.Add(keyInfo);
                         }

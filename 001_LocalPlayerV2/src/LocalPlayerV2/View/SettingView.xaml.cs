@@ -2,7 +2,10 @@ using LocalPlayerV2.ViewModel;
 using Sylevex.Frame.Interface;
 using Sylevex.MVVM.Common;
 using Sylevex.UI;
+using System;
+using System.Globalization;
 using System.Windows;
+using System.Windows.Data;
 
 namespace LocalPlayerV2.View
 {
@@ -29,6 +32,27 @@ namespace LocalPlayerV2.View
         private void PathButton_Click(object sender, RoutedEventArgs e)
         {
             Close();
+        }
+
+        private void AddKeyButton_Click(object sender, RoutedEventArgs e)
+        {
+            new AddKeyView(((SettingViewModel)DataContext).KeyList) { Owner = this }.ShowDialog();
+        }
+    }
+
+    /// <summary>
+    /// 显示语言资源键对应的文本
+    /// </summary>
+    public class ResourceKeyConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return StaticContext.GetShowName(value as string);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
         }
     }
 }

@@ -1,5 +1,6 @@
 using LocalPlayerV2.ViewModel;
 using Sylevex.MVVM.Common;
+using Sylevex.Plugin.VideoClipPlugin;
 using Sylevex.UI;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -69,6 +70,7 @@ namespace LocalPlayerV2.View
             }
             StaticContext.ApplicationContext.CommonSettingInfo.Language = obj1.Name;
             LanguageManager.LoadLanguage(obj1.Name);
+            StaticContext.ApplicationContext.Save();
             StaticContext.BlackBoxView.UpdateAlarm();
         }
 
@@ -144,7 +146,20 @@ namespace LocalPlayerV2.View
         private void MenuItem_Click_2(object sender, RoutedEventArgs e)
         {
             AboutWindow aboutWindow = new AboutWindow();
+            aboutWindow.Owner = StaticContext.MainWindow;
             aboutWindow.ShowDialog();
+        }
+
+        private void menuItemTamper_Click(object sender, RoutedEventArgs e)
+        {
+            new ToolsWindow { Owner = StaticContext.MainWindow }.ShowDialog();
+        }
+
+        private void menuItemClipTasks_Click(object sender, RoutedEventArgs e)
+        {
+            StaticContext.VideoClip ??= new VideoClipPlugin();
+            StaticContext.VideoClip.SetLanguage(StaticContext.ApplicationContext.CommonSettingInfo.Language);
+            StaticContext.VideoClip.ShowClipTaskWindow(StaticContext.MainWindow, StaticContext.ServiceLocator.ClipSourceService);
         }
     }
 }
