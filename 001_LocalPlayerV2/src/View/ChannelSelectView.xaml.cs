@@ -18,10 +18,10 @@ namespace LocalPlayerV2.View
     {
         public ChannelSelectView()
         {
-            InitializeComponent();
-
             CheckAllCommand = new BaseCommand(CheckAll);
             SingleCheckCommand = new BaseCommand(SingleCheck);
+
+            InitializeComponent();
         }
 
         // Using a DependencyProperty as the backing store for PlayCommand.  This enables animation, styling, binding, etc...

@@ -19,7 +19,6 @@ namespace LocalPlayerV2.View
         public MessageWindow()
         {
             InitializeComponent();
-            this.DataContext = this;
             this.OkButtonVisibility = Visibility.Collapsed;
             this.CancelButtonVisibility = Visibility.Collapsed;
             this.YesButtonVisibility = Visibility.Collapsed;
@@ -181,6 +180,7 @@ namespace LocalPlayerV2.View
                     break;
             }
 
+            window.DataContext = window;
             window.ShowDialog();
             return window.Result;
         }

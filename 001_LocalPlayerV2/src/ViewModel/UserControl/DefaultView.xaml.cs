@@ -16,9 +16,9 @@ namespace LocalPlayerV2.View
         public DefaultView()
         {
             InitializeComponent();
-            this.DataContext = this;
             OpenFileCommand = new BaseCommand(OpenFile);
             OpenFileDialogCommand = new BaseCommand(OpenFileDialog);
+            this.DataContext = this;
 
         }
 
