@@ -1,4 +1,4 @@
-using System;
+using Sylevex.MVVM.Common;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -49,32 +49,8 @@ namespace LocalPlayerV2
         /// </summary>
         public void Write(string section, string key, string value, string path)
         {
-            var lines = File.Exists(path) ? new List<string>(File.ReadAllLines(path, Encoding.UTF8)) : new List<string>();
-            string line = key + "=" + value.Replace("\r", "").Replace("\n", " ");
-            int start = lines.FindIndex(p => p.Trim().Equals("[" + section + "]", StringComparison.OrdinalIgnoreCase));
-            if (start < 0)
-            {
-                lines.Add("[" + section + "]");
-                lines.Add(line);
-            }
-            else
-            {
-                int i = start + 1;
-                while (i < lines.Count && !lines[i].TrimStart().StartsWith("[") && !lines[i].StartsWith(key + "="))
-                {
-                    i++;
-                }
-                if (i < lines.Count && lines[i].StartsWith(key + "="))
-                {
-                    lines[i] = line;
-                }
-                else
-                {
-                    lines.Insert(i, line);
-                }
-            }
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
-            File.WriteAllLines(path, lines, Encoding.UTF8);
+            new IniAccess(path).WriteValue(section, key, value.Replace("\r", "").Replace("\n", " "));
         }
     }
 }
