@@ -93,12 +93,7 @@ namespace Sylevex.AvkernelCsharp
                 return (false, IntPtr.Zero, null);
             }
             var state = new HandleState { Path = path, Days = days };
-            var info = new Dictionary<string, object>
-            {
-                { "DEVICENAME", new DirectoryInfo(path.Length == 2 ? path + "\\" : path).Name },
-                { "DAYS", days.Keys.OrderBy(p => p).Select(p => p.ToString("yyyyMMdd")) },
-            };
-            return (true, NewHandle(state), Response("OPENN9MDISK", info));
+            return (true, NewHandle(state), Response("OPENN9MDISK", DiskInfo(state)));
         }
 
         /// <summary>
@@ -110,12 +105,16 @@ namespace Sylevex.AvkernelCsharp
             {
                 return (false, null);
             }
-            var info = new Dictionary<string, object>
+            return (true, Response("DEVICEINFO", DiskInfo(disk)));
+        }
+
+        private static Dictionary<string, object> DiskInfo(HandleState disk)
+        {
+            return new Dictionary<string, object>
             {
                 { "DEVICENAME", new DirectoryInfo(disk.Path.Length == 2 ? disk.Path + "\\" : disk.Path).Name },
                 { "DAYS", disk.Days.Keys.OrderBy(p => p).Select(p => p.ToString("yyyyMMdd")) },
             };
-            return (true, Response("DEVICEINFO", info));
         }
 
         /// <summary>

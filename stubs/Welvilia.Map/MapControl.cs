@@ -45,8 +45,6 @@ namespace Welvilia.Map
 
         public GMaps Manager { get; } = new GMaps();
 
-        public GMapProvider MapProvider { get; private set; }
-
         public PointLatLng Position
         {
             get => position;
@@ -64,7 +62,6 @@ namespace Welvilia.Map
 
         public void UpdateMap(GMapProvider provider, AccessMode mode)
         {
-            MapProvider = provider;
             Manager.Mode = mode;
             OnMapZoomChanged?.Invoke();
         }
