@@ -1,6 +1,6 @@
 // Stand-in for the Blend SDK's Microsoft.Expression.Controls (not served on NuGet): a PathListBox
-// that places its items evenly along the geometry of the Path named by its first LayoutPath.
-using System.Collections.ObjectModel;
+// that places its items evenly along the geometry of the Path named by its first LayoutPath. LayoutPath is a Freezable
+// held in a FreezableCollection behind a dependency property, so that its SourceElement binding finds ElementName.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
@@ -23,7 +23,7 @@ namespace Microsoft.Expression.Controls
         OrientToPath
     }
 
-    public class LayoutPath : DependencyObject
+    public class LayoutPath : Freezable
     {
         public static readonly DependencyProperty SourceElementProperty =
             DependencyProperty.Register("SourceElement", typeof(FrameworkElement), typeof(LayoutPath), new PropertyMetadata(null));
@@ -37,17 +37,29 @@ namespace Microsoft.Expression.Controls
         public Distribution Distribution { get; set; }
 
         public Orientation Orientation { get; set; }
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return new LayoutPath();
+        }
     }
 
     public class PathListBox : ListBox
     {
+        public static readonly DependencyProperty LayoutPathsProperty =
+            DependencyProperty.Register("LayoutPaths", typeof(FreezableCollection<LayoutPath>), typeof(PathListBox), new PropertyMetadata(null));
+
         public PathListBox()
         {
             ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(PathPanel)));
             Template = new ControlTemplate(typeof(PathListBox)) { VisualTree = new FrameworkElementFactory(typeof(ItemsPresenter)) };
+            SetValue(LayoutPathsProperty, new FreezableCollection<LayoutPath>());
         }
 
-        public Collection<LayoutPath> LayoutPaths { get; } = new Collection<LayoutPath>();
+        public FreezableCollection<LayoutPath> LayoutPaths
+        {
+            get { return (FreezableCollection<LayoutPath>)GetValue(LayoutPathsProperty); }
+        }
     }
 
     /// <summary>

@@ -87,7 +87,16 @@ namespace LocalPlayerV2.View
         public PlaySourceType PlaySourceType { get; set; }
 
         public DeviceDateInfo DeviceDateInfo { get; set; }
-        public string PlaySourceName { get; set; }
+
+        // Using a DependencyProperty as the backing store for PlaySourceName.  This enables animation, styling, binding, etc...
+        public static readonly DependencyProperty PlaySourceNameProperty =
+            DependencyProperty.Register("PlaySourceName", typeof(string), typeof(ChannelSelectView), new PropertyMetadata(null));
+
+        public string PlaySourceName
+        {
+            get { return (string)GetValue(PlaySourceNameProperty); }
+            set { SetValue(PlaySourceNameProperty, value); }
+        }
 
         private void PathButton_Click(object sender, RoutedEventArgs e)
         {

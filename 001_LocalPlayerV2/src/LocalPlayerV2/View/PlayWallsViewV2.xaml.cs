@@ -630,6 +630,12 @@ namespace LocalPlayerV2.View
         {
             var index = Convert.ToInt32(obj.ToString());
 
+            // 未播放过任何源时，停止、逐帧和倒放无可操作的句柄
+            if (m_lastDataSource == null && index is 2 or 3 or 4 or 12)
+            {
+                return;
+            }
+
             switch (index)
             {
                 // play
@@ -775,6 +781,11 @@ namespace LocalPlayerV2.View
         /// <param name="obj"></param>
         private void SeekActionFunc(object obj)
         {
+            if (m_lastDataSource == null)
+            {
+                return;
+            }
+
             m_csharpFileAvkernel.Seek(m_lastDataSource.HPlay, Convert.ToInt32(obj.ToString()));
         }
 
@@ -793,6 +804,11 @@ namespace LocalPlayerV2.View
         /// <param name="obj"></param>
         private void SetSpeedActionFunc(object obj)
         {
+            if (m_lastDataSource == null)
+            {
+                return;
+            }
+
             m_csharpFileAvkernel.SetSpeed(m_lastDataSource.HPlay, Convert.ToInt16(obj.ToString()));
         }
 

@@ -134,15 +134,18 @@ namespace LocalPlayerV2.View
 
         public void Dispose()
         {
-            if (VideoWalls != null)
+            Dispatcher.Invoke(new Action(() =>
             {
-                foreach (var wall in VideoWalls)
+                if (VideoWalls != null)
                 {
-                    wall.Dispose();
+                    foreach (var wall in VideoWalls)
+                    {
+                        wall.Dispose();
+                    }
                 }
-            }
-            FullScreenWall = null;
-            VideoWalls = null;
+                FullScreenWall = null;
+                VideoWalls = null;
+            }));
         }
 
         private void FullScreen(object obj)

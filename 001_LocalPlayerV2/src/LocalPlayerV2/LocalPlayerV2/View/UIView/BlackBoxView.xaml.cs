@@ -310,6 +310,7 @@ namespace LocalPlayerV2.View
             }
             else
             {
+                Value = TimeSpan.FromSeconds(seekSlider.Value);
                 OnSeekTime?.Invoke(this, Value);
                 isSeekSliderDraging = false;
             }
