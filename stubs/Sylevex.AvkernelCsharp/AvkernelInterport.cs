@@ -6,6 +6,7 @@
 // Channels are 0-based in the answers of OpenDir and SearchDiskDay, 1-based (as named) in GetFileInfo.
 // Clip: copies the files whose name times overlap the range (a file whose name has no times is copied whole),
 // reporting the ClipProgress JSON (CURCOPYSIZE, CURFILE, CURFILESIZE, STATE, TOTALFILE) as it goes.
+// MP4 conversion (it cannot transcode): each clipped recording becomes an .mp4 of the same name, its bytes unchanged.
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
@@ -256,6 +257,23 @@ namespace Sylevex.AvkernelCsharp
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// 转换MP4：目录下的每个剪辑文件换成同名的 .mp4
+        /// </summary>
+        public static bool ConvertToMP4(string directory, CancellationToken token)
+        {
+            var files = Directory.Exists(directory) ? Directory.GetFiles(directory) : new string[0];
+            foreach (var file in files.Where(p => !string.Equals(Path.GetExtension(p), ".mp4", StringComparison.OrdinalIgnoreCase)))
+            {
+                if (token.IsCancellationRequested)
+                {
+                    return false;
+                }
+                File.Move(file, Path.ChangeExtension(file, ".mp4"), true);
+            }
+            return files.Length > 0;
         }
     }
 }

@@ -47,6 +47,9 @@ namespace LocalPlayerV2.Tests
             File.WriteAllBytes(Path.Combine(record, "D01-20240102-100000-101000.264"), new byte[3000]);
             File.WriteAllBytes(Path.Combine(record, "D02-20240102-100000-101000.264"), new byte[10]);
             File.WriteAllBytes(Path.Combine(record, "D01-20240102-120000-121000.264"), new byte[10]);
+            var sub = Directory.CreateDirectory(Path.Combine(dir, "dev", "2024-01-02", "record-sub")).FullName;
+            File.WriteAllBytes(Path.Combine(sub, "D01-20240102-100000-101000.264"), new byte[7]);
+            File.WriteAllBytes(Path.Combine(sub, "D03-20240102-100000-101000.264"), new byte[7]);
             return dir;
         }
 
@@ -66,7 +69,7 @@ namespace LocalPlayerV2.Tests
         }
 
         [Fact]
-        public void CreatedTaskClipsTheCheckedChannelsInTheRangeToFinish()
+        public void CreatedTaskClipsTheCheckedMainStreamChannelsInTheRangeToMp4()
         {
             var dir = DeviceFolder();
             var service = new FakeClipSourceService
@@ -83,15 +86,18 @@ namespace LocalPlayerV2.Tests
             Assert.Equal(new DateTime(2024, 1, 2, 12, 10, 0), viewModel.EndTime);
             viewModel.Channels[1].IsCheck = false;
             viewModel.EndTime = new DateTime(2024, 1, 2, 11, 0, 0);
+            viewModel.TargetType = ClipTargetType.MP4;
 
             var task = CreateTask(viewModel);
             WaitFor(() => task.Task.IsCompleted);
 
             Assert.True(closed);
             Assert.Equal(ClipTaskStatus.Finish, task.ClipTaskStatus);
+            Assert.True(task.HasConvertToMP4);
             Assert.Equal(100, task.GetPercentProgress());
-            var clipped = Directory.GetFiles(Path.Combine(task.ClipSetting.SaveDirectory, "record")).Select(Path.GetFileName);
-            Assert.Equal(new[] { "D01-20240102-100000-101000.264" }, clipped);
+            var clipped = Directory.GetFiles(Path.Combine(task.ClipSetting.SaveDirectory, "record"));
+            Assert.Equal(new[] { "D01-20240102-100000-101000.mp4" }, clipped.Select(Path.GetFileName));
+            Assert.Equal(3000, new FileInfo(clipped[0]).Length);
         }
 
         [Fact]

@@ -107,6 +107,7 @@ namespace Sylevex.Plugin.VideoClipPlugin
             if (owner != null)
                 ClipTaskWindow.Owner = owner;
             ClipTaskWindow.viewModel.ClipSourceService = clipSourceService;
+            ClipTaskWindow.viewModel.Language = Language;
             ClipTaskWindow.Show();
         }
 

@@ -5,6 +5,7 @@ using Sylevex.Plugin.Contract;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -135,13 +136,24 @@ namespace Sylevex.Plugin.VideoClipPlugin.ViewModel
         }
 
         /// <summary>
-        /// 读取播放源的通道与时间
+        /// 读取播放源的通道与时间：单个文件，或每个日期目录的 record（没有录像时 record-sub）
         /// </summary>
         private void ReadSource(ClipSource source)
         {
-            var files = File.Exists(source.SourcePath) ? new[] { source.SourcePath }
-                : Directory.Exists(source.SourcePath) ? Directory.GetFiles(source.SourcePath, "*", SearchOption.AllDirectories) : new string[0];
-            var videoInfos = files.Select(PathResolver.GetVideoInfoFromFilePath).Where(p => p != null).ToList();
+            var videoInfos = new List<VideoInfo>();
+            if (File.Exists(source.SourcePath))
+            {
+                videoInfos.Add(PathResolver.GetVideoInfoFromFilePath(source.SourcePath));
+            }
+            else if (Directory.Exists(source.SourcePath))
+            {
+                foreach (var dateDir in Directory.GetDirectories(source.SourcePath).Where(p => DateTime.TryParseExact(Path.GetFileName(p), "yyyy-MM-dd", null, DateTimeStyles.None, out _)))
+                {
+                    var dayInfos = ReadRecordFolder(Path.Combine(dateDir, "record"));
+                    videoInfos.AddRange(dayInfos.Count > 0 ? dayInfos : ReadRecordFolder(Path.Combine(dateDir, "record-sub")));
+                }
+            }
+            videoInfos.RemoveAll(p => p == null);
             SetChannels(videoInfos.GroupBy(p => p.Channel).OrderBy(p => p.Key).Select(p => new ChannelInfo
             {
                 Channel = p.Key,
@@ -154,6 +166,11 @@ namespace Sylevex.Plugin.VideoClipPlugin.ViewModel
                 StartTime = videoInfos.Min(p => p.StartTime);
                 EndTime = videoInfos.Max(p => p.EndTime);
             }
+        }
+
+        private static List<VideoInfo> ReadRecordFolder(string recordPath)
+        {
+            return Directory.Exists(recordPath) ? Directory.GetFiles(recordPath).Select(PathResolver.GetVideoInfoFromFilePath).Where(p => p != null).ToList() : new List<VideoInfo>();
         }
 
         private void SetChannels(IEnumerable<ChannelInfo> channels)
@@ -208,7 +225,8 @@ namespace Sylevex.Plugin.VideoClipPlugin.ViewModel
                 VideoSourcePath = source.SourcePath,
                 VideoSourceDisplayName = source.DisplayName,
                 Channels = channels.Select(p => new ChannelInfo { Channel = p.Channel, DisplayName = p.DisplayName, IsCheck = true, VideoInfos = p.VideoInfos }).ToArray(),
-                SaveDirectory = isFile ? Path.Combine(clipFolder, Path.GetFileName(source.SourcePath)) : clipFolder,
+                SaveDirectory = isFile ? Path.Combine(clipFolder, TargetType == ClipTargetType.MP4 ? Path.ChangeExtension(Path.GetFileName(source.SourcePath), ".mp4") : Path.GetFileName(source.SourcePath))
+                    : source.SourceType == ClipSourceType.Disk ? Path.Combine(clipFolder, $"{StartTime:yyyy-MM-dd}") : clipFolder,
                 StartTime = StartTime,
                 EndTime = EndTime,
                 TargetType = TargetType,
@@ -220,9 +238,9 @@ namespace Sylevex.Plugin.VideoClipPlugin.ViewModel
                 ChannelInfos = isFile ? new[] { new ChannelInfoJson { FileName = source.SourcePath } }
                     : channels.SelectMany(p => p.VideoInfos ?? new VideoInfo[0]).Select(p => new ChannelInfoJson { Channel = p.Channel, FileName = p.VideoPath }).ToArray()
             });
-            var targetDirectory = isFile ? clipFolder : Path.Combine(clipFolder, "record");
+            var targetDirectory = isFile ? clipFolder : Path.Combine(setting.SaveDirectory, "record");
 
-            var clipTask = new ClipTask { ClipSetting = setting, Cancellation = new CancellationTokenSource(), ClipTaskStatus = ClipTaskStatus.Waiting };
+            var clipTask = new ClipTask { ClipSetting = setting, Cancellation = new CancellationTokenSource(), ClipTaskStatus = ClipTaskStatus.Waiting, IsConvertToMP4 = TargetType == ClipTargetType.MP4 };
             clipTask.Task = new Task<bool>(() =>
             {
                 bool result = false;
@@ -230,6 +248,12 @@ namespace Sylevex.Plugin.VideoClipPlugin.ViewModel
                 {
                     result = AvkernelInterport.ClipFiles(fileJson, setting.StartTime, setting.EndTime, targetDirectory,
                         json => clipTask.Progress = JsonConvert.DeserializeObject<ClipProgress>(json), clipTask.Cancellation.Token);
+                    if (result && clipTask.IsConvertToMP4)
+                    {
+                        // 转换MP4作为最后一步
+                        result = clipTask.HasConvertToMP4 = AvkernelInterport.ConvertToMP4(targetDirectory, clipTask.Cancellation.Token);
+                        clipTask.Progress.CurrentFile = clipTask.Progress.TotalFile + 1;
+                    }
                 }
                 catch (Exception ex)
                 {

@@ -57,6 +57,11 @@ namespace Sylevex.Plugin.VideoClipPlugin.ViewModel
         /// </summary>
         public IClipSourceService ClipSourceService { get; set; }
 
+        /// <summary>
+        /// 插件语言，新建任务窗口使用
+        /// </summary>
+        public string Language { get; set; }
+
         public ClipTaskWindowViewModel() : this(null)
         {
 
@@ -142,6 +147,7 @@ namespace Sylevex.Plugin.VideoClipPlugin.ViewModel
         private void CreatClipTask(object obj)
         {
             var wnd = new ClipSettingWindow(null, this.ClipSourceService);
+            Sylevex.Plugin.LanguageManager.LoadLanguage(Language, typeof(VideoClipPlugin), wnd);
             wnd.ShowDialog();
         }
 
@@ -213,7 +219,7 @@ namespace Sylevex.Plugin.VideoClipPlugin.ViewModel
             if (values == null || values.Length < 2)
                 return;
             var vm = values[0] as ClipTaskViewModel;
-            if (vm == null)
+            if (vm == null || vm.Status != ClipTaskStatus.Finish)
                 return;
             var wnd = values[1] as Window;
 
@@ -225,7 +231,7 @@ namespace Sylevex.Plugin.VideoClipPlugin.ViewModel
                 if (files.Length > 0)
                     path = files[0];
             }
-            else
+            else if (vm.SourceType != ClipSourceType.File)
             {
                 path = Path.GetDirectoryName(path);
             }
