@@ -114,7 +114,7 @@ namespace Sylevex.AvkernelCsharp
             return new Dictionary<string, object>
             {
                 { "DEVICENAME", new DirectoryInfo(disk.Path.Length == 2 ? disk.Path + "\\" : disk.Path).Name },
-                { "DAYS", disk.Days.Keys.OrderBy(p => p).Select(p => p.ToString("yyyyMMdd")) },
+                { "DAYS", disk.Days.Where(p => Recording.InDateFolder(p.Value).Count > 0).Select(p => p.Key).OrderBy(p => p).Select(p => p.ToString("yyyyMMdd")) },
             };
         }
 

@@ -292,7 +292,7 @@ namespace LocalPlayerV2.ViewModel
 
                 foreach (KeyInfo item in _keyList)
                 {
-                    if (!m_aplicationContext.KeySettingInfo.KeyInfos.Exists(p => p.KeyId == item.KeyId))
+                    if (item.KeyId == null || !m_aplicationContext.KeySettingInfo.KeyInfos.Exists(p => p.KeyId == item.KeyId))
                     {
                         m_aplicationContext.KeySettingInfo.KeyInfos.Add(
                            new KeyInfo()
