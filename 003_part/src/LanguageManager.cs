@@ -87,7 +87,7 @@ namespace Sylevex.Plugin
                 var collection = window == null ? Application.Current.Resources.MergedDictionaries : window.Resources.MergedDictionaries;
                 for (int i = 0; i < collection.Count; i++)
                 {
-                    string _dir = System.IO.Path.GetDirectoryName(collection[i].Source.OriginalString);
+                    string _dir = System.IO.Path.GetDirectoryName(collection[i].Source?.OriginalString);
                     if (string.Compare(dir, _dir, true) == 0)
                     {
                         collection.RemoveAt(i);
@@ -114,7 +114,7 @@ namespace Sylevex.Plugin
                 for (int i = 0; i < collection.Count; i++)
                 {
                     ResourceDictionary resource = collection[i];
-                    string dir = System.IO.Path.GetDirectoryName(resource.Source.OriginalString);
+                    string dir = System.IO.Path.GetDirectoryName(resource.Source?.OriginalString);
                     if (string.Compare(path, dir, true) == 0)
                     {
                         resource.Source = new Uri(path + @"/" + language + ".xaml", UriKind.Relative);

@@ -37,8 +37,8 @@ namespace LocalPlayerV2.Tests
         public void OldLogFilesAreDeletedByTheirDeleteModeTime(RollingFileAppenderSelf.DeleteMode mode)
         {
             var dir = Directory.CreateTempSubdirectory().FullName;
-            var old = Path.Combine(dir, "old.log");
-            var recent = Path.Combine(dir, "recent.log");
+            var old = Path.Combine(dir, "info.log20240101");
+            var recent = Path.Combine(dir, "info.log");
             File.WriteAllText(old, "x");
             File.WriteAllText(recent, "x");
             var longAgo = DateTime.Now.AddDays(-10);

@@ -180,5 +180,11 @@ namespace LocalPlayerV2.Tests
                 ClipTaskManager.MaxCount = 5;
             }
         }
+
+        [Fact]
+        public void PluginLanguageFilesAreTheClipPluginsOwn()
+        {
+            Assert.Equal("/Sylevex.Plugin.VideoClipPlugin;component/lang", Sylevex.Plugin.VideoClipPlugin.LanguageManager.languageUri.OriginalString);
+        }
     }
 }

@@ -56,7 +56,7 @@ namespace Sylevex.Frame.Interface
         {
             try
             {
-                foreach (var file in Directory.GetFiles(Path.GetDirectoryName(File)))
+                foreach (var file in Directory.GetFiles(Path.GetDirectoryName(File), Path.GetFileNameWithoutExtension(File) + "*"))
                 {
                     DeleteLogFiles(file, DeleteStyle);
                 }

@@ -27,6 +27,7 @@ namespace Sylevex.UI
         {
             this.InitializeComponent();
 
+            this.DateValue = DateTime.Now;
             this.Initial();
         }
 

@@ -11,7 +11,7 @@ namespace Sylevex.Plugin.VideoClipPlugin
         public static Uri languageUri { get; set; } = new Uri("/lang", UriKind.Relative);
         static LanguageManager()
         {
-            var pluginName = typeof(Sylevex.Plugin.LanguageManager).Assembly.ManifestModule.ScopeName.Replace(".dll","");
+            var pluginName = typeof(LanguageManager).Assembly.ManifestModule.ScopeName.Replace(".dll","");
             languageUri = new Uri("/"+ pluginName+";component/lang", UriKind.Relative);
         }
 

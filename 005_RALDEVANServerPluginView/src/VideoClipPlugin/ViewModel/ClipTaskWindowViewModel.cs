@@ -35,6 +35,8 @@ namespace Sylevex.Plugin.VideoClipPlugin.ViewModel
                 {
                     clipTaskView = CollectionViewSource.GetDefaultView(ClipTasks);
                     clipTaskView.Filter = Filter;
+                    ((ICollectionViewLiveShaping)clipTaskView).IsLiveFiltering = true;
+                    ((ICollectionViewLiveShaping)clipTaskView).LiveFilteringProperties.Add(nameof(ClipTaskViewModel.Status));
                 }
                 return clipTaskView;
             }
@@ -203,7 +205,7 @@ namespace Sylevex.Plugin.VideoClipPlugin.ViewModel
             if (!File.Exists(path) && !Directory.Exists(path))
                 return;
 
-            Process p = new Process();
+            using Process p = new Process();
             p.StartInfo.UseShellExecute = true;
             p.StartInfo.FileName = Path.GetDirectoryName(path);
             p.Start();
@@ -219,7 +221,7 @@ namespace Sylevex.Plugin.VideoClipPlugin.ViewModel
             if (values == null || values.Length < 2)
                 return;
             var vm = values[0] as ClipTaskViewModel;
-            if (vm == null || vm.Status != ClipTaskStatus.Finish)
+            if (vm == null || vm.Status != ClipTaskStatus.Finish || ClipSourceService == null)
                 return;
             var wnd = values[1] as Window;
 
