@@ -151,6 +151,8 @@ namespace LocalPlayerV2.Tests
             Assert.Equal(1, main.CurrentPage);
             main.LastPage();
             Assert.Equal(0, main.CurrentPage);
+
+            Assert.Equal(0, Cache(0, "record").PageChannels);
         }
 
         [Fact]

@@ -77,7 +77,7 @@ namespace LocalPlayerV2
             }
             if (_langRd is not null)
             {
-                string newLangPath = Path.GetDirectoryName(_langRd.Source.OriginalString);
+                string newLangPath = Path.GetDirectoryName(_langRd.Source?.OriginalString);
 
                 if (Application.Current.Resources.MergedDictionaries.Count > 0)
                 {
@@ -90,7 +90,7 @@ namespace LocalPlayerV2
         public static BitmapImage FilePathConverterToBitmapImage(string filePath)
         {
             BitmapImage bitmapImage = new BitmapImage();
-            using (BinaryReader binaryReader = new BinaryReader(File.Open(filePath, FileMode.Open)))
+            using (BinaryReader binaryReader = new BinaryReader(File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
                 FileInfo fileInfo = new FileInfo(filePath);
                 byte[] bytes = binaryReader.ReadBytes((int)fileInfo.Length);

@@ -188,6 +188,7 @@ namespace LocalPlayerV2
                 langRd.Source = new Uri(languageUri.OriginalString + "/en-us" + ".xaml", UriKind.Relative);
                 StaticContext.ApplicationContext.CommonSettingInfo.Language = "en-us";
                 languageNames = "en-us";
+                languageName = "en-us";
             }
 
             if (langRd is not null)
@@ -201,7 +202,7 @@ namespace LocalPlayerV2
                 //移除旧的语言资源字典
                 for (var i = 0; i < mergedDicts.Count; i++)
                 {
-                    string path = Path.GetDirectoryName(mergedDicts[i].Source.OriginalString);
+                    string path = Path.GetDirectoryName(mergedDicts[i].Source?.OriginalString);
                     if (string.Compare(newLangPath, path, true) == 0)
                     {
                         mergedDicts.RemoveAt(i);
@@ -216,9 +217,9 @@ namespace LocalPlayerV2
                 //替换当前的资源中的属性
                 for (var j = 0; j < mergedDicts.Count; j++)
                 {
-                    if (mergedDicts[j].Source.OriginalString.Contains(languageName))
+                    if (mergedDicts[j].Source?.OriginalString.Contains(languageName) == true)
                     {
-                        foreach (var key in mergedDicts[j].Keys)
+                        foreach (var key in mergedDicts[j].Keys.Cast<object>().ToList())
                         {
                             if (dictLanguage.ContainsKey(key.ToString()))
                             {

@@ -105,7 +105,8 @@ namespace LocalPlayerV2.View
                         {
                             KeyName = KeyName,
                             KeyData = KeyData,
-                            IsSingleKey = true
+                            IsSingleKey = true,
+                            KeyType = (int)KeyType
                         };
                         m_keyInfos.Add(keyInfo);
                     }
@@ -116,7 +117,8 @@ namespace LocalPlayerV2.View
                     {
                         KeyName = KeyName,
                         KeyData = KeyData,
-                        IsSingleKey = true
+                        IsSingleKey = true,
+                        KeyType = (int)KeyType
                     };
                     m_keyInfos.Add(keyInfo);
                 }
@@ -131,6 +133,7 @@ namespace LocalPlayerV2.View
                     {
                         hasKeyInfo.KeyData = KeyData;
                         hasKeyInfo.IsSingleKey = IsSingleKey;
+                        hasKeyInfo.KeyType = (int)KeyType;
                     }
                 }
                 else

@@ -202,6 +202,7 @@ namespace LocalPlayerV2.ViewModel
             if (_language.Contains("en-us"))
             {
                 _mapTypeList.RemoveAt(0);
+                _mapType = _mapTypeList.First();
             }
 
             foreach (var model in _mapTypeList)
@@ -445,14 +446,11 @@ namespace LocalPlayerV2.ViewModel
                     }
                     foreach (var dictItem in dict1)
                     {
-                        if (keyLanauageDict.ContainsKey(dictItem.Key))
+                        if (!keyLanauageDict.ContainsKey(dictItem.Key))
                         {
-                            keyLanauageDict[dictItem.Key].Add(dictItem.Value);
+                            keyLanauageDict.Add(dictItem.Key, new List<string>(new string[languageList.Count]));
                         }
-                        else
-                        {
-                            keyLanauageDict.Add(dictItem.Key, new List<string> { dictItem.Value });
-                        }
+                        keyLanauageDict[dictItem.Key][languageList.IndexOf(item)] = dictItem.Value;
                     }
 
                 }
@@ -488,6 +486,7 @@ namespace LocalPlayerV2.ViewModel
                                 );
                             break;
                         default:
+                            dataTable.Rows.Add(dataItem.Value.Prepend(dataItem.Key).ToArray());
                             break;
                     }
                 }
@@ -592,7 +591,7 @@ namespace LocalPlayerV2.ViewModel
                 dataTable.Columns.Add(dataColumn);
             }
 
-            int rowCount = isheet.PhysicalNumberOfRows; //总行数
+            int rowCount = isheet.LastRowNum + 1; //总行数
 
             try
             {
@@ -633,6 +632,7 @@ namespace LocalPlayerV2.ViewModel
             }
             catch (Exception ex)
             {
+                throw;
             }
 
             return dataTable;

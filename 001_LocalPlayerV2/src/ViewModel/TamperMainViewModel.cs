@@ -189,7 +189,7 @@ namespace LocalPlayerV2.ViewModel
         private void LoadTamperFile(string file)
         {
             VideoDir = Path.GetDirectoryName(file);
-            var type =  GetType("*"+ Path.GetExtension(file));
+            var type =  GetType("*"+ Path.GetExtension(file).ToLowerInvariant());
             TamperFileInfo tamperFile = new TamperFileInfo
             {
                 Name = Path.GetFileName(file),
@@ -260,7 +260,7 @@ namespace LocalPlayerV2.ViewModel
             string[] patterns = new string[] { "*.264", "*.265", "*.png", "*.jpeg", "*.jpg", "*.rbb", "*.smr" };
             for (int i = 0; i < patterns.Length; i++)
             {
-                string[] files = Directory.GetFiles(directory, patterns[i], SearchOption.AllDirectories);
+                string[] files = Directory.GetFiles(directory, patterns[i], new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true, AttributesToSkip = 0 });
                 int type = GetType(patterns[i]);
 
                 foreach (var file in files)

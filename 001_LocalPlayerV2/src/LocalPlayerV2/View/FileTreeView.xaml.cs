@@ -313,6 +313,7 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
             foreach (var buf in ps)
             {
                 FilePlaySources.Remove(buf);
+                selectedPlaySources.Remove(buf);
             }
             if (fileListBox.Items.Count <= 0)
             {
@@ -552,6 +553,10 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
             {
                 VideoDates = playSource.VideoDays?.ToList();
             }
+            else
+            {
+                VideoDates = null;
+            }
             BlackBoxDates = playSource.VideoDays?.ToList();
 
             if (playSource.VideoDays?.Count > 0)
@@ -576,13 +581,13 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
 
         private void ListBoxItem_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (sender == diskListBox)
+            if (ItemsControl.ItemsControlFromItemContainer((DependencyObject)sender) == diskListBox)
             {
                 fileListBox.SelectedItem = null;
             }
             else
             {
-                fileListBox.SelectedItem = null;
+                diskListBox.SelectedItem = null;
             }
 
         }
@@ -702,7 +707,7 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
             DateTime date = (DateTime)(sender as System.Windows.Controls.Primitives.CalendarDayButton).DataContext;
 
             //判断是否有视频
-            if (VideoDates.Contains(date)||BlackBoxDates.Contains(date))
+            if (VideoDates?.Contains(date) == true || BlackBoxDates?.Contains(date) == true)
             {
                 CalendarDayButtonDoubleClick?.Invoke(this, date);
             }

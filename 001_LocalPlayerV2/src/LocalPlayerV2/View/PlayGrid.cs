@@ -91,7 +91,7 @@ namespace LocalPlayerV2.View
                 }
                 if (!MorePage)
                 { 
-                    return m_pageChannelDic[0].Count;
+                    return m_pageChannelDic.TryGetValue(0, out var firstPage) ? firstPage.Count : 0;
                 }
                 return m_pageChannels;
             }

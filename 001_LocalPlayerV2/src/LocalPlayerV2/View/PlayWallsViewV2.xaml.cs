@@ -241,6 +241,7 @@ namespace LocalPlayerV2.View
             PlayControlGrid.ControlAction = new BaseCommand(ControlActionFunc);
             PlayControlGrid.SeekAction = new BaseCommand(SeekActionFunc);
             PlayControlGrid.SetVolumnAction = new BaseCommand(SetVolumnActionFunc);
+            PlayControlGrid.SetVolumnAction.Execute(PlayControlGrid.VolumnValue);
             PlayControlGrid.SetPlaySpeedAction = new BaseCommand(SetSpeedActionFunc);
             PlayControlGrid.CaptureCommand = new BaseCommand(CaptureFunc);
 
@@ -429,10 +430,16 @@ namespace LocalPlayerV2.View
         {
             CancelBlackBoxTask();
 
-            if (PlayState != PlayStateEnum.Stop)
+            // 在界面线程上一次判断并置为停止，停止按钮与内核结束回调不会都去停止
+            var isPlaying = Dispatcher.Invoke(() =>
             {
+                var playing = PlayState != PlayStateEnum.Stop;
                 PlayState = PlayStateEnum.Stop;
+                return playing;
+            });
 
+            if (isPlaying)
+            {
                 if (PlayFileType == PlayFileTypeEnum.File)
                 {
                     PlayFileType = PlayFileTypeEnum.None;

@@ -36,7 +36,7 @@ namespace LocalPlayerV2.View.UIView
         /// 开始时间
         /// </summary>
         public static readonly System.Windows.DependencyProperty MinimumProperty =
-            System.Windows.DependencyProperty.Register("Minimum", typeof(TimeSpan), typeof(TurnBrakePanel), new System.Windows.PropertyMetadata(TimeSpan.Zero));
+            System.Windows.DependencyProperty.Register("Minimum", typeof(TimeSpan), typeof(TurnBrakePanel), new System.Windows.PropertyMetadata(TimeSpan.Zero, OnChannelInfosPropertyChanged));
 
         /// <summary>
         /// 开始时间
@@ -54,7 +54,7 @@ namespace LocalPlayerV2.View.UIView
         /// 结束时间
         /// </summary>
         public static readonly System.Windows.DependencyProperty MaximumProperty =
-            System.Windows.DependencyProperty.Register("Maximum", typeof(TimeSpan), typeof(TurnBrakePanel), new System.Windows.PropertyMetadata(new TimeSpan(24, 00, 00)));
+            System.Windows.DependencyProperty.Register("Maximum", typeof(TimeSpan), typeof(TurnBrakePanel), new System.Windows.PropertyMetadata(new TimeSpan(24, 00, 00), OnChannelInfosPropertyChanged));
 
         /// <summary>
         /// 结束时间

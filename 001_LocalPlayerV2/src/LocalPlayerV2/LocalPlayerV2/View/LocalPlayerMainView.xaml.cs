@@ -401,7 +401,7 @@ namespace LocalPlayerV2.View
                     StartTime = q.StartTime,
                     EndTime = q.EndTime,
                     VideoPath = q.Path
-                })),
+                }) ?? Enumerable.Empty<VideoInfoViewModel>()),
             });
             if (items != null) channelInfoViewModels = new ObservableCollection<ChannelInfoViewModel>(items);
             if (channelInfoViewModels is { Count: > 0 })

@@ -35,13 +35,13 @@ namespace LocalPlayerV2.View.UIView
         /// 显示范围
         /// </summary>
         public static readonly DependencyProperty MinimumProperty =
-            DependencyProperty.Register("Minimum", typeof(TimeSpan), typeof(AlarmTagPanel), new PropertyMetadata(TimeSpan.Zero));
+            DependencyProperty.Register("Minimum", typeof(TimeSpan), typeof(AlarmTagPanel), new PropertyMetadata(TimeSpan.Zero, OnAlarmInfoTagsPropertyChanged));
 
         /// <summary>
         /// 显示范围
         /// </summary>
         public static readonly DependencyProperty MaximumProperty =
-            DependencyProperty.Register("Maximum", typeof(TimeSpan), typeof(AlarmTagPanel), new PropertyMetadata(new TimeSpan(24, 0, 0)));
+            DependencyProperty.Register("Maximum", typeof(TimeSpan), typeof(AlarmTagPanel), new PropertyMetadata(new TimeSpan(24, 0, 0), OnAlarmInfoTagsPropertyChanged));
 
         /// <summary>
         /// 最小值，从0开始

@@ -561,7 +561,7 @@ namespace LocalPlayerV2.View
                                     speedItems.Add(m_speedItem);
                                     break;
                                 case CanIDType.转速信号:
-                                    var m_achometerItem = new CurveItemViewModel { Time = DateTime.Parse(can.GenerateTime), Value = can1.Value / 125.00 };
+                                    var m_achometerItem = new CurveItemViewModel { Time = DateTime.Parse(can.GenerateTime), Value = can1.Value * 0.125 };
                                     if (m_achometerItem.Value > 8032)
                                     {
                                         m_achometerItem.Value = 8031.875;
@@ -573,7 +573,7 @@ namespace LocalPlayerV2.View
                                     achometerItems.Add(m_achometerItem);
                                     break;
                                 case CanIDType.油门开度:
-                                    var m_pedalItem = new CurveItemViewModel { Time = DateTime.Parse(can.GenerateTime), Value = can1.Value / 0.04 };
+                                    var m_pedalItem = new CurveItemViewModel { Time = DateTime.Parse(can.GenerateTime), Value = can1.Value * 0.4 };
                                     if (m_pedalItem.Value > 100)
                                     {
                                         m_pedalItem.Value = 100;
