@@ -339,7 +339,7 @@ namespace LocalPlayerV2.ViewModel
             }
         }
 
-        private void LanguageManager_LanguageChanged(object sender, string e)
+        internal void LanguageManager_LanguageChanged(object sender, string e)
         {
         }
 

@@ -22,6 +22,7 @@ namespace LocalPlayerV2.View
             {
                 this.Close();
             });
+            Closed += (s, e) => LanguageManager.LanguageChanged -= settingViewModel.LanguageManager_LanguageChanged;
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
