@@ -77,8 +77,6 @@ namespace LocalPlayerV2
             }
             if (_langRd is not null)
             {
-                string newLangPath = Path.GetDirectoryName(_langRd.Source?.OriginalString);
-
                 if (Application.Current.Resources.MergedDictionaries.Count > 0)
                 {
                     Application.Current.Resources.MergedDictionaries.Clear();

@@ -18,7 +18,7 @@ namespace LocalPlayerV2
 
         public static string Section = "UserLanguage";
         private static DataTable dataTables;
-        public static string languageNames = "en-us";
+        public static string currentLanguageName = "en-us";
         private static ResourceDictionary langRd = new ResourceDictionary();
         private static LanguageInI defaultlanauage;
         public static event EventHandler<string> LanguageChanged;
@@ -55,7 +55,6 @@ namespace LocalPlayerV2
             _langRd.Source = new Uri(languageUri.OriginalString + "/" + languageName + ".xaml", UriKind.Relative);
             foreach (var key in _langRd.Keys)
             {
-                var value = _langRd[key.ToString()];
                 LanguageManagerKeyValue languageManagerKeyValue = new LanguageManagerKeyValue()
                 {
                     key = key.ToString(),
@@ -118,7 +117,7 @@ namespace LocalPlayerV2
                     }
                 }
             }
-            LoadLanguage(languageNames);
+            LoadLanguage(currentLanguageName);
         }
 
         private static void update(DataTable dataTable, string languageName)
@@ -165,7 +164,7 @@ namespace LocalPlayerV2
                     }
                 }
 
-                if (languageNames == languageName)
+                if (currentLanguageName == languageName)
                 {
                     LanguageChanged?.Invoke(null, languageName);
                 }
@@ -181,13 +180,13 @@ namespace LocalPlayerV2
             try
             {
                 langRd.Source = new Uri(languageUri.OriginalString + "/" + languageName + ".xaml", UriKind.Relative);
-                languageNames = languageName;
+                currentLanguageName = languageName;
             }
             catch (Exception)
             {
                 langRd.Source = new Uri(languageUri.OriginalString + "/en-us" + ".xaml", UriKind.Relative);
                 StaticContext.ApplicationContext.CommonSettingInfo.Language = "en-us";
-                languageNames = "en-us";
+                currentLanguageName = "en-us";
                 languageName = "en-us";
             }
 

@@ -458,15 +458,15 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
 
         private bool AddDisk(string path)
         {
-            var testDevices = DiskPlaySource.CreatFromPath(path);
-            if (testDevices==null)
+            var diskPlaySource = DiskPlaySource.CreatFromPath(path);
+            if (diskPlaySource==null)
             {
                 return false;
             }
-            var deviceName = DiskPlaySource.GetDeviceInfo(testDevices.HPlay);
+            var deviceName = DiskPlaySource.GetDeviceInfo(diskPlaySource.HPlay);
 
             DiskPlaybackCSharpAvkernel diskPlaybackCSharpAvkernel = new DiskPlaybackCSharpAvkernel();
-            ((PlaybackFileCSharpAvkernel)diskPlaybackCSharpAvkernel).Stop(testDevices.HPlay);
+            diskPlaybackCSharpAvkernel.Stop(diskPlaySource.HPlay);
 
             if (string.IsNullOrEmpty(deviceName))
             {
@@ -478,7 +478,7 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
                 SourceType = PlaySourceType.Disk,
                 VideoFormat = FileTypeEnum.H264,
                 DisplayName = deviceName.Trim('\0'),
-                VideoDays = testDevices.DateInfos?.Select(p => p.Date).ToList()
+                VideoDays = diskPlaySource.DateInfos?.Select(p => p.Date).ToList()
             };
             if (DiskPlaySources.FirstOrDefault(p => p.Path == path) != null)
             {
@@ -599,13 +599,13 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
         {
             if (e.ClickCount == 1)
             {
-                var pss = (sender as ListBoxItem)?.DataContext as PlaySourceViewModel;
-                if (!CheckSelectedPath(pss.Path, pss.SourceType))
+                var playSource = (sender as ListBoxItem)?.DataContext as PlaySourceViewModel;
+                if (!CheckSelectedPath(playSource.Path, playSource.SourceType))
                 {
-                    FilePlaySources.Remove(pss);
+                    FilePlaySources.Remove(playSource);
                     return;
                 }
-                SetCurrentPlaySource(pss);
+                SetCurrentPlaySource(playSource);
 
             }
 
@@ -679,8 +679,8 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
         }
         private void ListBoxItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            object pss = (sender as ListBoxItem)?.DataContext;
-            var playSource = pss as PlaySourceViewModel;
+            object dataContext = (sender as ListBoxItem)?.DataContext;
+            var playSource = dataContext as PlaySourceViewModel;
             CurrentPlaySource = playSource;
             if (playSource.SourceType == PlaySourceType.DeviceDirectory)
             {
@@ -697,7 +697,7 @@ DependencyProperty.Register("RemoveCommand", typeof(ICommand), typeof(FileTreeVi
             }
             ItemDoubleClick?.Invoke(this, playSource);
 
-            ItemDoubleClickCommand?.Execute(pss);
+            ItemDoubleClickCommand?.Execute(dataContext);
 
         }
 

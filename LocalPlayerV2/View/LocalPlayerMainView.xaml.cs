@@ -28,7 +28,7 @@ namespace LocalPlayerV2.View
     /// </summary>
     public partial class LocalPlayerMainView : UserControl, IDisposable
     {
-        private static object m_balckBoxObj = new object();
+        private static object m_blackBoxObj = new object();
 
         #region 私有变量
 
@@ -59,7 +59,7 @@ namespace LocalPlayerV2.View
         /// <summary>
         /// 停止播放命令
         /// </summary>
-        public ICommand VideoStopedCommad { get; set; }
+        public ICommand VideoStopedCommand { get; set; }
         
         public Visibility FileTreeVisibility
         {
@@ -271,7 +271,7 @@ namespace LocalPlayerV2.View
             mincolumn.MinWidth = 240;
         }
 
-        private void PathButton_Click(object sender, RoutedEventArgs e)
+        private void MapButton_Click(object sender, RoutedEventArgs e)
         {
             if (MapVisibility != Visibility.Collapsed)
             {
@@ -321,7 +321,7 @@ namespace LocalPlayerV2.View
             PlaySingleFile(e);
         }
 
-        private void PathButton1_Click(object sender, RoutedEventArgs e)
+        private void FileTreeButton_Click(object sender, RoutedEventArgs e)
         {
             if (FileTreeVisibility != Visibility.Collapsed)
             {
@@ -447,7 +447,7 @@ namespace LocalPlayerV2.View
             //处理数据显示在画面上
             System.Threading.Tasks.Task.Run(() =>
             {
-                lock (m_balckBoxObj) //如果发生当数据重新获取时需要刷新页面控件 需加此锁
+                lock (m_blackBoxObj) //如果发生当数据重新获取时需要刷新页面控件 需加此锁
                 {
                     BlacBoxGrid.SetAlarmInfos(blackBox.Data.AlarmItems);
                     BlacBoxGrid.SetVehicleInfos(blackBox.Data.VehicleItems, blackBox.Data.CanItems);
@@ -535,7 +535,7 @@ namespace LocalPlayerV2.View
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void PathButto2_Click(object sender, RoutedEventArgs e)
+        private void BlackBoxButton_Click(object sender, RoutedEventArgs e)
         {
             if (BlackBoxVisibility != Visibility.Collapsed)
             {

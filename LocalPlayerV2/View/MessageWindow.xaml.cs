@@ -185,7 +185,7 @@ namespace LocalPlayerV2.View
             return window.Result;
         }
 
-        private void DXRibbonWindow_Closed(object sender, EventArgs e)
+        private void Window_Closed(object sender, EventArgs e)
         {
         }
 

@@ -175,24 +175,24 @@ namespace LocalPlayerV2.View
         {
             List<int> widths = new List<int>();
             List<int> heights = new List<int>();
-            List<int> chs = new List<int>();
-            int temp = -100;
+            List<int> playChannels = new List<int>();
+            int lastChannel = -100;
             for (int i = 0; i < channels.Count; i++)
             {
                 int ch = channels[i] - 1;
                 int index = avapiResponseJsonBase.Response.Channel.FindIndex(p => p == ch);
                 int w = avapiResponseJsonBase.Response.Width[index];
                 int h = avapiResponseJsonBase.Response.Height[index];
-                if (ch != temp)
+                if (ch != lastChannel)
                 {
-                    temp = ch;
+                    lastChannel = ch;
                     widths.Add(w);
                     heights.Add(h);
-                    chs.Add(ch);
+                    playChannels.Add(ch);
                 }
             }
 
-            return new Tuple<List<int>, List<int>, List<int>>(chs, widths, heights);
+            return new Tuple<List<int>, List<int>, List<int>>(playChannels, widths, heights);
         }
 
         private void SetPage(List<int> channels, List<int> widths, List<int> heights)
@@ -206,8 +206,8 @@ namespace LocalPlayerV2.View
             {
                 size += widths[i] * heights[i];
             }
-            long size1 = size / channels.Count;
-            m_pageChannels = GetPageChannels(size1);
+            long averageSize = size / channels.Count;
+            m_pageChannels = GetPageChannels(averageSize);
             m_totalPage = (int)Math.Ceiling(channels.Count * 1.0 / m_pageChannels);
             if (m_totalPage == 1)
             {
@@ -216,13 +216,13 @@ namespace LocalPlayerV2.View
             }
             for (int i = 0; i < m_totalPage; i++)
             {
-                List<int> templist = new List<int>();
-                int templength = (i + 1) * m_pageChannels > channels.Count ? channels.Count : (i + 1) * m_pageChannels;
-                for (int j = i * m_pageChannels; j < templength; j++)
+                List<int> pageChannelList = new List<int>();
+                int pageEnd = (i + 1) * m_pageChannels > channels.Count ? channels.Count : (i + 1) * m_pageChannels;
+                for (int j = i * m_pageChannels; j < pageEnd; j++)
                 {
-                    templist.Add(channels[j]);
+                    pageChannelList.Add(channels[j]);
                 }
-                m_pageChannelDic.Add(i, templist);
+                m_pageChannelDic.Add(i, pageChannelList);
             }
         }
 
@@ -329,8 +329,8 @@ namespace LocalPlayerV2.View
                 return;
             }
             var channels = m_pageChannelDic[m_CurrentPage];
-            var nexts = m_pageChannelDic[m_CurrentPage + 1];
-            AvkernelInterport.SetNoneDecoder(m_playData.HPlay, nexts.ToArray(), 0);
+            var targetChannels = m_pageChannelDic[m_CurrentPage + 1];
+            AvkernelInterport.SetNoneDecoder(m_playData.HPlay, targetChannels.ToArray(), 0);
             AvkernelInterport.SetNoneDecoder(m_playData.HPlay, channels.ToArray(), 1);
             m_CurrentPage += 1;
         }
@@ -345,8 +345,8 @@ namespace LocalPlayerV2.View
                 return;
             }
             var channels = m_pageChannelDic[m_CurrentPage];
-            var nexts = m_pageChannelDic[m_CurrentPage - 1];
-            AvkernelInterport.SetNoneDecoder(m_playData.HPlay, nexts.ToArray(), 0);
+            var targetChannels = m_pageChannelDic[m_CurrentPage - 1];
+            AvkernelInterport.SetNoneDecoder(m_playData.HPlay, targetChannels.ToArray(), 0);
             AvkernelInterport.SetNoneDecoder(m_playData.HPlay, channels.ToArray(), 1);
             m_CurrentPage -= 1;
         }

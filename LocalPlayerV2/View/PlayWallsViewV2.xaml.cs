@@ -322,7 +322,7 @@ namespace LocalPlayerV2.View
                 isVideoClipEnable = true;
             }
 
-            PlayControlGrid.FirtLast = isVideoClipEnable;
+            PlayControlGrid.IsVideoClipEnable = isVideoClipEnable;
 
             // 加载缓存
             m_playCache = new PlayCache(playDataSourceBase);
@@ -415,12 +415,12 @@ namespace LocalPlayerV2.View
 
             foreach (var keyInfo in ApplicationContext.KeySettingInfo.KeyInfos)
             {
-                var m = new KeyInfoModel
+                var keyInfoModel = new KeyInfoModel
                 {
                     Id = keyInfo.KeyId, Type = keyInfo.KeyType, Key = keyInfo.KeyData, KeyType = 0
                 };
 
-                keyInfos.Add(m);
+                keyInfos.Add(keyInfoModel);
             }
 
             m_csharpFileAvkernel.SetKey(keyInfos);
@@ -659,22 +659,22 @@ namespace LocalPlayerV2.View
                     }
                     else
                     {
-                        var lfv = MainWindow.Instance.VideoGrid;
-                        if (lfv.CurrentPlaySource != null && lfv.CurrentPlaySource.Path != "")
+                        var localPlayerMainView = MainWindow.Instance.VideoGrid;
+                        if (localPlayerMainView.CurrentPlaySource != null && localPlayerMainView.CurrentPlaySource.Path != "")
                         {
-                            if (lfv.CurrentPlaySource.SourceType == PlaySourceType.SingleFile)
+                            if (localPlayerMainView.CurrentPlaySource.SourceType == PlaySourceType.SingleFile)
                             {
-                                lfv.PlaySingleFile(lfv.CurrentPlaySource);
+                                localPlayerMainView.PlaySingleFile(localPlayerMainView.CurrentPlaySource);
                                 break;
                             }
 
                             // 对话框文件
-                            lfv.ChannelSelectGrid.PlayCommand?.Execute(null);
+                            localPlayerMainView.ChannelSelectGrid.PlayCommand?.Execute(null);
                         }
                         else
                         {
                             // 文件菜单页面：打开按钮
-                            lfv.FileTreeGrid.OpenFileCommand?.Execute(null);
+                            localPlayerMainView.FileTreeGrid.OpenFileCommand?.Execute(null);
                         }
                     }
 
@@ -742,7 +742,7 @@ namespace LocalPlayerV2.View
                         break;
                     }
 
-                    ((Sylevex.Plugin.IPlugin)VideoClip).SetLanguage(ApplicationContext.CommonSettingInfo.Language);
+                    VideoClip.SetLanguage(ApplicationContext.CommonSettingInfo.Language);
 
                     clipSetting.TargetType = ClipTargetType.Standard;
                     VideoClip.ShowClipSettingWindow(StaticContext.MainWindow, clipSetting, clipSourceService);

@@ -49,16 +49,16 @@ namespace LocalPlayerV2.View
 
         void UpdateLanguage(object obj)
         {
-            var obj1 = obj as LanguageInfoViewModel;
-            if (obj1 != null)
+            var languageInfo = obj as LanguageInfoViewModel;
+            if (languageInfo != null)
             {
-                if (!obj1.Check)
+                if (!languageInfo.Check)
                 {
                     return;
                 }
                 foreach (var item in LanguageNames)
                 {
-                    if (item != obj1)
+                    if (item != languageInfo)
                     { 
                         item.Check = false;
                     }
@@ -68,8 +68,8 @@ namespace LocalPlayerV2.View
                     }
                 }
             }
-            StaticContext.ApplicationContext.CommonSettingInfo.Language = obj1.Name;
-            LanguageManager.LoadLanguage(obj1.Name);
+            StaticContext.ApplicationContext.CommonSettingInfo.Language = languageInfo.Name;
+            LanguageManager.LoadLanguage(languageInfo.Name);
             StaticContext.ApplicationContext.Save();
             StaticContext.BlackBoxView.UpdateAlarm();
         }

@@ -8,7 +8,7 @@ namespace LocalPlayerV2.ViewModel
         /// <summary>
         /// 上层节点
         /// </summary>
-        private LanguageInfoViewModel _Ower;
+        private LanguageInfoViewModel _owner;
 
         /// <summary>
         /// 切换Command
@@ -20,8 +20,8 @@ namespace LocalPlayerV2.ViewModel
         /// </summary>
         public LanguageInfoViewModel Owner
         {
-            get { return _Ower; }
-            set { SetValue(ref _Ower, value); }
+            get { return _owner; }
+            set { SetValue(ref _owner, value); }
         }
 
         /// <summary>

@@ -439,12 +439,12 @@ namespace LocalPlayerV2.ViewModel
                 foreach (var item in languageList)
                 {
                     //读取内存的语言文件
-                    Dictionary<string, string> dict1 = LanguageManager.GetLanguageManagerKeyValues(item).ToDictionary(p => p.key, p => p.value);
+                    Dictionary<string, string> languageValues = LanguageManager.GetLanguageManagerKeyValues(item).ToDictionary(p => p.key, p => p.value);
                     foreach (var iniItem in LanguageManager.LoadLanguageIni(item))
                     {
-                        dict1[iniItem.Key] = iniItem.Value;
+                        languageValues[iniItem.Key] = iniItem.Value;
                     }
-                    foreach (var dictItem in dict1)
+                    foreach (var dictItem in languageValues)
                     {
                         if (!keyLanauageDict.ContainsKey(dictItem.Key))
                         {
@@ -512,10 +512,10 @@ namespace LocalPlayerV2.ViewModel
                 foreach (DataRow dataRow in dataTable.Rows)
                 {
                     //创建主体内容
-                    IRow row1 = sheet.CreateRow(rowIndex);
+                    IRow bodyRow = sheet.CreateRow(rowIndex);
                     for (int j = 0; j < dataTable.Columns.Count; j++)
                     {
-                        row1.CreateCell(j).SetCellValue(dataRow[j].ToString());
+                        bodyRow.CreateCell(j).SetCellValue(dataRow[j].ToString());
                     }
                     rowIndex++;
                 }
@@ -614,15 +614,15 @@ namespace LocalPlayerV2.ViewModel
 
                     for (int j = 0; j < headerRow.LastCellNum; j++)
                     {
-                        var xx = row.GetCell(j)?.StringCellValue;
-                        if (string.IsNullOrWhiteSpace(xx))
+                        var cellValue = row.GetCell(j)?.StringCellValue;
+                        if (string.IsNullOrWhiteSpace(cellValue))
                         {
                             dataRow[j] = null;
 
                         }
                         else
                         {
-                            dataRow[j] = xx;
+                            dataRow[j] = cellValue;
                         }
                     }
                     dataTable.Rows.Add(dataRow);

@@ -211,7 +211,7 @@ namespace LocalPlayerV2.ViewModel
                 {   
                     tamperFile.Status = 1;
 
-                    var (ret, vid, result, addonts) = AvkernelInterport.CheckTamperFile(tamperFile.FilePath);
+                    var (ret, _, result, _) = AvkernelInterport.CheckTamperFile(tamperFile.FilePath);
                     if (ret)
                     {
 

@@ -537,8 +537,8 @@ namespace LocalPlayerV2.View
                 var envTempItems = new List<CurveItemViewModel>();
                 var envVoltageItems = new List<CurveItemViewModel>();
                 var turnBrakeItems = new List<TurnBrakeAndLeftRight>();
-                var turnLeftItemss = new List<TurnBrakeAndLeftRight>();
-                var turnRightItemss = new List<TurnBrakeAndLeftRight>();
+                var turnLeftItems = new List<TurnBrakeAndLeftRight>();
+                var turnRightItems = new List<TurnBrakeAndLeftRight>();
                 var pedalItems = new List<CurveItemViewModel>();
                 var batterys = new List<CurveItemViewModel>();
                 var speedTime = "";
@@ -552,16 +552,16 @@ namespace LocalPlayerV2.View
                 {
                     foreach (var can in canItems)
                     {
-                        foreach (var can1 in can.canValues)
+                        foreach (var canValue in can.canValues)
                         {
-                            switch ((CanIDType)can1.Id)
+                            switch ((CanIDType)canValue.Id)
                             {
                                 case CanIDType.速度信号:
-                                    var m_speedItem = new CurveItemViewModel { Time = DateTime.Parse(can.GenerateTime), Value = can1.Value / 256.00 };                           
+                                    var m_speedItem = new CurveItemViewModel { Time = DateTime.Parse(can.GenerateTime), Value = canValue.Value / 256.00 };                           
                                     speedItems.Add(m_speedItem);
                                     break;
                                 case CanIDType.转速信号:
-                                    var m_achometerItem = new CurveItemViewModel { Time = DateTime.Parse(can.GenerateTime), Value = can1.Value * 0.125 };
+                                    var m_achometerItem = new CurveItemViewModel { Time = DateTime.Parse(can.GenerateTime), Value = canValue.Value * 0.125 };
                                     if (m_achometerItem.Value > 8032)
                                     {
                                         m_achometerItem.Value = 8031.875;
@@ -573,7 +573,7 @@ namespace LocalPlayerV2.View
                                     achometerItems.Add(m_achometerItem);
                                     break;
                                 case CanIDType.油门开度:
-                                    var m_pedalItem = new CurveItemViewModel { Time = DateTime.Parse(can.GenerateTime), Value = can1.Value * 0.4 };
+                                    var m_pedalItem = new CurveItemViewModel { Time = DateTime.Parse(can.GenerateTime), Value = canValue.Value * 0.4 };
                                     if (m_pedalItem.Value > 100)
                                     {
                                         m_pedalItem.Value = 100;
@@ -585,7 +585,7 @@ namespace LocalPlayerV2.View
                                     pedalItems.Add(m_pedalItem);
                                     break;
                                 case CanIDType.左右转信号:
-                                    var m_turnBrakeItem = new TurnBrakeAndLeftRight { StartTime = DateTime.Parse(can.GenerateTime), Value = can1.Value, Id = 1 };
+                                    var m_turnBrakeItem = new TurnBrakeAndLeftRight { StartTime = DateTime.Parse(can.GenerateTime), Value = canValue.Value, Id = 1 };
                                     if (turnBrakeItems.Count > 0 || m_turnBrakeItem.Value != 0)
                                     {
                                         if (m_turnBrakeItem.Value == 0)
@@ -601,14 +601,14 @@ namespace LocalPlayerV2.View
                                     }
                                     break;
                                 case CanIDType.左右转向灯开关:
-                                    if (turnLeftItemss.Count > 0 || turnRightItemss.Count > 0 || can1.Value != 0)
+                                    if (turnLeftItems.Count > 0 || turnRightItems.Count > 0 || canValue.Value != 0)
                                     {
-                                        if (can1.Value == 1)
+                                        if (canValue.Value == 1)
                                         {
                                             isthisturnleft = true;
                                             isthisturnright = false;
                                         }
-                                        if (can1.Value == 2)
+                                        if (canValue.Value == 2)
                                         {
                                             isthisturnleft = false;
                                             isthisturnright = true;
@@ -616,27 +616,27 @@ namespace LocalPlayerV2.View
 
                                         if (isthisturnleft && !ifturnleft)
                                         {
-                                            var m_turnLeftItem = new TurnBrakeAndLeftRight { StartTime = DateTime.Parse(can.GenerateTime), Value = can1.Value, Id = 2 };
-                                            turnLeftItemss.Add(m_turnLeftItem);
+                                            var m_turnLeftItem = new TurnBrakeAndLeftRight { StartTime = DateTime.Parse(can.GenerateTime), Value = canValue.Value, Id = 2 };
+                                            turnLeftItems.Add(m_turnLeftItem);
                                             ifturnleft = true;
                                         }
                                         if (isthisturnright && !ifturnright)
                                         {
-                                            var m_turnRightItem = new TurnBrakeAndLeftRight { StartTime = DateTime.Parse(can.GenerateTime), Value = can1.Value, Id = 3 };
-                                            turnRightItemss.Add(m_turnRightItem);
+                                            var m_turnRightItem = new TurnBrakeAndLeftRight { StartTime = DateTime.Parse(can.GenerateTime), Value = canValue.Value, Id = 3 };
+                                            turnRightItems.Add(m_turnRightItem);
                                             ifturnright = true;
                                         }
 
-                                        if (can1.Value == 0)
+                                        if (canValue.Value == 0)
                                         {
                                             if (isthisturnleft)
                                             {
-                                                turnLeftItemss[turnLeftItemss.Count - 1].EndTime = DateTime.Parse(can.GenerateTime);
+                                                turnLeftItems[turnLeftItems.Count - 1].EndTime = DateTime.Parse(can.GenerateTime);
                                                 ifturnleft = false;
                                             }
                                             if (isthisturnright)
                                             {
-                                                turnRightItemss[turnRightItemss.Count - 1].EndTime = DateTime.Parse(can.GenerateTime);
+                                                turnRightItems[turnRightItems.Count - 1].EndTime = DateTime.Parse(can.GenerateTime);
                                                 ifturnright = false;
                                             }
                                             isthisturnleft = false;
@@ -645,7 +645,7 @@ namespace LocalPlayerV2.View
                                     }
                                     break;
                                 case CanIDType.蓄电池电量:
-                                    var batteryItem = new CurveItemViewModel { Time = DateTime.Parse(can.GenerateTime), Value = can1.Value / 100.00 };
+                                    var batteryItem = new CurveItemViewModel { Time = DateTime.Parse(can.GenerateTime), Value = canValue.Value / 100.00 };
                                     batterys.Add(batteryItem);
                                     break;
                             }
@@ -728,8 +728,8 @@ namespace LocalPlayerV2.View
 
                 var list = new List<TurnBrakeViewModel>();
                 list.Add(new TurnBrakeViewModel() { TurnBrakeAndLeftRights = turnBrakeItems });
-                list.Add(new TurnBrakeViewModel() { TurnBrakeAndLeftRights = turnLeftItemss });
-                list.Add(new TurnBrakeViewModel() { TurnBrakeAndLeftRights = turnRightItemss });
+                list.Add(new TurnBrakeViewModel() { TurnBrakeAndLeftRights = turnLeftItems });
+                list.Add(new TurnBrakeViewModel() { TurnBrakeAndLeftRights = turnRightItems });
                 turnBrakePanel.LeftRightInfos = list;
 
                 var pedals = pedalItems.GroupBy(item => item.Time).Select(item => item.First()).ToList();

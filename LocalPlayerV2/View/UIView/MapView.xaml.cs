@@ -24,9 +24,9 @@ namespace LocalPlayerV2.View
             Init();
         }
 
-        public void Dispose(bool idDispose = false)
+        public void Dispose(bool isDispose = false)
         {
-            if (idDispose)
+            if (isDispose)
                 mapControl.Dispose();
             else
                 mapControl.Reset();
@@ -131,7 +131,7 @@ namespace LocalPlayerV2.View
         {
             get
             {
-                return GatMapAccessModel(StaticContext.ApplicationContext.MapSettingInfo.MapModel);
+                return GetMapAccessModel(StaticContext.ApplicationContext.MapSettingInfo.MapModel);
             }
         }
 
@@ -151,7 +151,7 @@ namespace LocalPlayerV2.View
 
         #region 访问模式选择
 
-        private AccessMode GatMapAccessModel(int mapModel)
+        private AccessMode GetMapAccessModel(int mapModel)
         {
             switch (mapModel)
             {

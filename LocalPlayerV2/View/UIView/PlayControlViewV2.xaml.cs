@@ -26,9 +26,9 @@ namespace LocalPlayerV2.View
             set { Dispath(TotalSecondProperty, value); }
         }
 
-        public static readonly DependencyProperty FirtLastProperty = DependencyProperty.Register("FirtLast", typeof(bool), typeof(PlayControlViewV2),
+        public static readonly DependencyProperty FirtLastProperty = DependencyProperty.Register("IsVideoClipEnable", typeof(bool), typeof(PlayControlViewV2),
             new PropertyMetadata());
-        public bool FirtLast
+        public bool IsVideoClipEnable
         {
             get { return (bool)GetValue(FirtLastProperty); }
             set { Dispath(FirtLastProperty, value); }
@@ -130,7 +130,7 @@ namespace LocalPlayerV2.View
 
             this.TimeCallBack += UpdateCurrentTime;
 
-            SetPlaySpeed = new BaseCommand(SetPlaySeedFunc);
+            SetPlaySpeed = new BaseCommand(SetPlaySpeedFunc);
 
             int volumn = ReadVolumn();
             this.VolumnValue = volumn;
@@ -173,7 +173,7 @@ namespace LocalPlayerV2.View
             CurrentSecond = time;
         }
 
-        private void SetPlaySeedFunc(object speed)
+        private void SetPlaySpeedFunc(object speed)
         {
             fastPlayBtn.IsChecked = false;
             if (!(speed is KeyValuePair<string, int> keyValue))
@@ -196,7 +196,7 @@ namespace LocalPlayerV2.View
             SetPlaySpeed?.Execute(listBoxSpeed.SelectedItem);
         }
 
-        private void slider1_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void progressSlider_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             SeekAction?.Execute(CurrentSecond);
         }
@@ -216,9 +216,9 @@ namespace LocalPlayerV2.View
         {
             if (sender is Slider slider)
             {
-                var tmp = (int)slider.Value;
-                WritePlayVolumn(tmp);
-                if (tmp <= 0)
+                var volume = (int)slider.Value;
+                WritePlayVolumn(volume);
+                if (volume <= 0)
                 {
                     vollumnBtn.Background = imageMuteBrush;
                 }
@@ -235,7 +235,7 @@ namespace LocalPlayerV2.View
             volumPopup.IsOpen = true;
         }
 
-        private void slider1_DragCompleted(object sender, DragCompletedEventArgs e)
+        private void progressSlider_DragCompleted(object sender, DragCompletedEventArgs e)
         {
             SeekAction?.Execute(CurrentSecond);
         }
@@ -244,9 +244,9 @@ namespace LocalPlayerV2.View
         {
             if (sender is Slider slider)
             {
-                var tmp = (int)slider.Value;
-                WritePlayVolumn(tmp);
-                if (tmp <= 0)
+                var volume = (int)slider.Value;
+                WritePlayVolumn(volume);
+                if (volume <= 0)
                 {
                     vollumnBtn.Background = imageMuteBrush;
                 }

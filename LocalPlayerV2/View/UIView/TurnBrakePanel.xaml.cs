@@ -154,20 +154,20 @@ namespace LocalPlayerV2.View.UIView
                 {
                     foreach (var item in tag.TurnBrakeAndLeftRights)
                     {
-                        var leftFluent = item.StartTime.TimeOfDay - Minimum;
-                        item.RangeLeft = leftFluent.Ticks * ActualWidth / length.Ticks;
-                        var rangeFluent = item.EndTime.TimeOfDay - item.StartTime.TimeOfDay;
+                        var leftOffset = item.StartTime.TimeOfDay - Minimum;
+                        item.RangeLeft = leftOffset.Ticks * ActualWidth / length.Ticks;
+                        var rangeDuration = item.EndTime.TimeOfDay - item.StartTime.TimeOfDay;
                         if (item.Id == 1)
                         {
-                            item.RangeWidth = rangeFluent.Ticks * ActualWidth / length.Ticks;
+                            item.RangeWidth = rangeDuration.Ticks * ActualWidth / length.Ticks;
                         }
                         if (item.Id == 2)
                         {
-                            item.LeftWidth = rangeFluent.Ticks * ActualWidth / length.Ticks;
+                            item.LeftWidth = rangeDuration.Ticks * ActualWidth / length.Ticks;
                         }
                         if (item.Id == 3)
                         {
-                            item.RightWidth = rangeFluent.Ticks * ActualWidth / length.Ticks;
+                            item.RightWidth = rangeDuration.Ticks * ActualWidth / length.Ticks;
                         }
 
                     }

@@ -214,7 +214,7 @@ namespace LocalPlayerV2.View
             e.Handled = false;
         }
 
-        private void imageD3D_Drop(object sender, DragEventArgs e)
+        private void VideoWallItem_Drop(object sender, DragEventArgs e)
         {
             e.Handled = false;
             if (!(sender is ListBoxItem listBoxItem && listBoxItem.DataContext is VideoWall other))
@@ -241,7 +241,7 @@ namespace LocalPlayerV2.View
             SelectedVideoWall = videoWall;
         }
 
-        private void imageD3D_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void VideoWallItem_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             e.Handled = false;
             if (!(sender is ListBoxItem listBoxItem && listBoxItem.DataContext is VideoWall videoWall))
