@@ -11,7 +11,6 @@ namespace Sylevex.Frame.Interface.Enum
         Backing
     }
 
-    //////////////Frame.Interface.Enum
     /// <summary>
     /// 播放资源类型
     /// </summary>

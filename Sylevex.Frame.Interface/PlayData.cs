@@ -1,9 +1,7 @@
-using Sdk = Sylevex.Frame.Interface;
 using Sylevex.Frame.Interface.Enum;
 using System.Collections.Generic;
 using System;
 
-////////////////播放源
 namespace Sylevex.Frame.Interface
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using log4net.Appender;
 using System;
 using System.IO;
-using static Sylevex.Frame.Interface.RollingFileAppenderSelf;
 
 namespace Sylevex.Frame.Interface
 {
