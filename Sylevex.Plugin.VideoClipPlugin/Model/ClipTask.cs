@@ -43,11 +43,11 @@ namespace Sylevex.Plugin.VideoClipPlugin
             else
                 totalFile = (Progress.TotalFile);
 
-            double temp_fileP = 1.0/ totalFile;   
-            LogHelper.InfoLog("每个文件占比 " + temp_fileP.ToString());
-            double currPercent = (100.0 * Progress.CurrentCopySize / Progress.CurrentFileSize) * temp_fileP + temp_fileP * (Progress.CurrentFile-1)* 100;
+            double fileShare = 1.0/ totalFile;   
+            LogHelper.InfoLog("每个文件占比 " + fileShare.ToString());
+            double currPercent = (100.0 * Progress.CurrentCopySize / Progress.CurrentFileSize) * fileShare + fileShare * (Progress.CurrentFile-1)* 100;
             LogHelper.InfoLog("当前文件进度 " + Progress.CurrentCopySize.ToString() + "  当前文件总长度  " + Progress.CurrentFileSize.ToString() +"    当前文件个数  " + Progress.CurrentFile.ToString()) ;
-            LogHelper.InfoLog("总进度 " + temp_fileP.ToString());
+            LogHelper.InfoLog("总进度 " + fileShare.ToString());
             if (double.IsNaN(currPercent))
                 currPercent = 0;
             if (currPercent > 100)        // 文件大小信息不准确时可能大于百分之百

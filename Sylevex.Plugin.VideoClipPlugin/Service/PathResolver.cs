@@ -20,14 +20,14 @@ namespace Sylevex.Plugin.VideoClipPlugin
             if (response.FileCount == 0)
                 return null;
             DateTime? startTime = null;
-            if (DateTime.TryParseExact(response.StartTimes[0], "yyyyMMddHHmmss", null, DateTimeStyles.None, out DateTime time))
-                startTime = time;
+            if (DateTime.TryParseExact(response.StartTimes[0], "yyyyMMddHHmmss", null, DateTimeStyles.None, out DateTime parsedStartTime))
+                startTime = parsedStartTime;
             else
                 return null;
 
             DateTime? endTime = null;
-            if (DateTime.TryParseExact(response.EndTimes[0], "yyyyMMddHHmmss", null, DateTimeStyles.None, out DateTime time1))
-                endTime = time1;
+            if (DateTime.TryParseExact(response.EndTimes[0], "yyyyMMddHHmmss", null, DateTimeStyles.None, out DateTime parsedEndTime))
+                endTime = parsedEndTime;
             else
                 return null;
 
