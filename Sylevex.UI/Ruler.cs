@@ -525,27 +525,27 @@ namespace Sylevex.UI
             #endregion
 
             //计算应显示的刻度数量
-            List<object> tempTick1 = new List<object>();
-            List<object> tempTick2 = new List<object>();
-            List<object> tempList3 = new List<object>();
+            List<object> longTicks = new List<object>();
+            List<object> shortTicks = new List<object>();
+            List<object> numbersToDraw = new List<object>();
 
             for (int i = indexLongTickStart; i <= indexLongTickEnd; i++)
             {
-                tempTick1.Add(new object());
+                longTicks.Add(new object());
                 if (this.NumberList != null && i < this.NumberList.Count)
                 {
-                    tempList3.Add(NumberList[i]);
+                    numbersToDraw.Add(NumberList[i]);
                 }
             }
 
             for (int i = indexShortTickStart; i <= indexShortTickEnd; i++)
             {
-                tempTick2.Add(new object());
+                shortTicks.Add(new object());
             }
 
-            this.LongTicks = tempTick1;
-            this.ShortTicks = tempTick2;
-            this.NumberListToDraw = tempList3;
+            this.LongTicks = longTicks;
+            this.ShortTicks = shortTicks;
+            this.NumberListToDraw = numbersToDraw;
 
             //计算长刻度的路线
             this.NumberPath.Data = new LineGeometry() { StartPoint = new Point(coordinateStartHand, 5), EndPoint = new Point(coordinateEndHand, 5) };

@@ -270,7 +270,7 @@ namespace Sylevex.UI
             PART_ToggleButton.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
         }
 
-        private void minute_List_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void TimeList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             tempDateTime = new DateTime(this.DateValue.Year, this.DateValue.Month, this.DateValue.Day, this.Hour, this.Minute, this.Second);
             DateString = tempDateTime.ToString(this.StringFormat);
