@@ -35,7 +35,7 @@ namespace LocalPlayerV2.View
         private Visibility m_fileVisible;
         private Visibility m_mapVisible;
         private Visibility m_blackVisible;
-        private List<GpsItem> m_moveGpsDic;
+        private List<GpsItem> m_gpsItems;
         #endregion
 
 
@@ -343,22 +343,20 @@ namespace LocalPlayerV2.View
         /// <param name="dateTime"></param>
         public void PlayDevice(PlaySourceViewModel playSource, DateTime dateTime)
         {
-            var videoDate = dateTime;
-            var playSourceItem = playSource;
-            if (playSourceItem == null)
+            if (playSource == null)
             {
                 return;
             }
 
             DeviceDateInfo deviceDateInfo = null;
             List<ChannelInfo> channelInfos = null;
-            switch (playSourceItem.SourceType)
+            switch (playSource.SourceType)
             {
                 case PlaySourceType.DeviceDirectory:
                     {
-                        var devicePlaySource = DeviceDirectoryPlaySource.CreatFromPath(playSourceItem.Path);
+                        var devicePlaySource = DeviceDirectoryPlaySource.CreatFromPath(playSource.Path);
                         deviceDateInfo =
-                            devicePlaySource?.DateInfos?.FirstOrDefault(p => p.Date.Date == videoDate.Date);
+                            devicePlaySource?.DateInfos?.FirstOrDefault(p => p.Date.Date == dateTime.Date);
                         channelInfos = deviceDateInfo?.ChannelInfos?.OrderBy(p => p.Channel).ToList();
 
                         if (channelInfos == null)
@@ -371,13 +369,13 @@ namespace LocalPlayerV2.View
 
                 case PlaySourceType.Disk:
                     {
-                        var devicePlaySource = new DiskPlaybackCSharpAvkernel();
-                        var handle = (devicePlaySource as IDiskPlaybackCsharpAvkernel)!.OpenN9MDisk2(playSourceItem.Path)
+                        var diskPlayback = new DiskPlaybackCSharpAvkernel();
+                        var handle = (diskPlayback as IDiskPlaybackCsharpAvkernel)!.OpenN9MDisk2(playSource.Path)
                             .Item2;
 
-                        channelInfos = DiskPlaySource.GetChannelInfos(handle, videoDate.Date, playSourceItem.Path)?.OrderBy(p => p.Channel).ToList();
-                        deviceDateInfo = new DeviceDateInfo() { ChannelInfos = channelInfos, Date = videoDate.Date, DatePath = playSourceItem.Path, BlackBoxFileInfos = null };
-                        (devicePlaySource as ICsharpAvkernel)!.Stop(handle);
+                        channelInfos = DiskPlaySource.GetChannelInfos(handle, dateTime.Date, playSource.Path)?.OrderBy(p => p.Channel).ToList();
+                        deviceDateInfo = new DeviceDateInfo() { ChannelInfos = channelInfos, Date = dateTime.Date, DatePath = playSource.Path, BlackBoxFileInfos = null };
+                        (diskPlayback as ICsharpAvkernel)!.Stop(handle);
                         break;
                     }
 
@@ -406,17 +404,17 @@ namespace LocalPlayerV2.View
             if (items != null) channelInfoViewModels = new ObservableCollection<ChannelInfoViewModel>(items);
             if (channelInfoViewModels is { Count: > 0 })
             {
-                ChannelSelectGrid.PlaySourceType = playSourceItem.SourceType;
+                ChannelSelectGrid.PlaySourceType = playSource.SourceType;
                 ChannelSelectGrid.DeviceDateInfo = deviceDateInfo;
                 ChannelSelectGrid.ChannelInfos = channelInfoViewModels;
                 ChannelSelectGrid.Visibility = Visibility.Visible;
-                ChannelSelectGrid.PlaySourceName = playSourceItem.DisplayName;
+                ChannelSelectGrid.PlaySourceName = playSource.DisplayName;
             }
 
             //停止未关闭
             PlayWallsGrid.Reset();
             mapControl.Dispose(false);
-            CurrentPlaySource = playSourceItem;
+            CurrentPlaySource = playSource;
             BlacBoxGrid.SetAccInfos(null);
             BlacBoxGrid.SetAlarmInfos(null);
             BlacBoxGrid.SetVehicleInfos(null, null);
@@ -469,20 +467,20 @@ namespace LocalPlayerV2.View
                 return;
             }
 
-            IEnumerable<PointLatLng> ps = null;
+            IEnumerable<PointLatLng> points = null;
             if (StaticContext.ApplicationContext.MapSettingInfo.MapType == 2)
             {
-                ps = gpsItems.Where(i => i.Latitude.Value != 0).Select(i => new PointLatLng(i.Latitude.Value, i.Longitude.Value));
+                points = gpsItems.Where(i => i.Latitude.Value != 0).Select(i => new PointLatLng(i.Latitude.Value, i.Longitude.Value));
             }
             else
             {
-                ps = gpsItems.Where(i => i.Latitude.Value != 0)
+                points = gpsItems.Where(i => i.Latitude.Value != 0)
                     .Select(i => new { i, data = CoorConvertUtil.Wgs84ToGcj02(i.Longitude.Value, i.Latitude.Value) })
 
                     .Select(a => new PointLatLng(a.data.Item2, a.data.Item1));
             }
 
-            PointLatLng point = ps.FirstOrDefault();
+            PointLatLng point = points.FirstOrDefault();
             if (!point.IsEmpty)
             {
                 mapControl.UpdateCenterPosition(point);
@@ -493,8 +491,8 @@ namespace LocalPlayerV2.View
                 return;
             }
 
-            mapControl.AddLine(ps);
-            m_moveGpsDic = gpsItems;
+            mapControl.AddLine(points);
+            m_gpsItems = gpsItems;
         }
         /// <summary>
         /// 获取录像后。更新黑匣子面板在播放时间点上的数据
@@ -563,31 +561,31 @@ namespace LocalPlayerV2.View
                 BlacBoxGrid.SetTime(e);
                 BlacBoxGrid.ScrollCenterToTime(e);
             }
-            if (m_moveGpsDic != null)
+            if (m_gpsItems != null)
             {
                 if (StaticContext.ApplicationContext.MapSettingInfo.MapType == 2)
                 {
-                    var ps = m_moveGpsDic.Where(i => i.Latitude.Value != 0)
+                    var marks = m_gpsItems.Where(i => i.Latitude.Value != 0)
                         .Where(i => i.Longitude.Value != 0)
                         .Where(i => DateTime.Parse(i.GenerateTime).TimeOfDay.TotalSeconds == e.TimeOfDay.TotalSeconds)
                         .Select(i => new { Point = new PointLatLng(i.Latitude.Value, i.Longitude.Value), Angle = i.Angle }).ToList();
-                    if (ps.Count > 0)
+                    if (marks.Count > 0)
                     {
-                        mapControl.AddMoveMark(ps[0].Point, ps[0].Angle);
-                        mapControl.UpdateCenterPosition(ps[0].Point);
+                        mapControl.AddMoveMark(marks[0].Point, marks[0].Angle);
+                        mapControl.UpdateCenterPosition(marks[0].Point);
                     }
                 }
                 else
                 {
-                    var ps = m_moveGpsDic.Where(i => i.Latitude.Value != 0)
+                    var marks = m_gpsItems.Where(i => i.Latitude.Value != 0)
                         .Where(i => i.Longitude.Value != 0)
                         .Where(i => DateTime.Parse(i.GenerateTime).TimeOfDay.TotalSeconds == e.TimeOfDay.TotalSeconds)
                         .Select(i => new { i, data = CoorConvertUtil.Wgs84ToGcj02(i.Longitude.Value, i.Latitude.Value) })
                         .Select(a => new { Point = new PointLatLng(a.data.Item2, a.data.Item1), Angle = a.i.Angle }).ToList();
-                    if (ps.Count > 0)
+                    if (marks.Count > 0)
                     {
-                        mapControl.AddMoveMark(ps[0].Point, ps[0].Angle);
-                        mapControl.UpdateCenterPosition(ps[0].Point);
+                        mapControl.AddMoveMark(marks[0].Point, marks[0].Angle);
+                        mapControl.UpdateCenterPosition(marks[0].Point);
                     }
                 }
             }

@@ -205,13 +205,13 @@ namespace LocalPlayerV2.View
 
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var sld = d as BlackBoxView;
-            if (sld == null)
+            var blackBoxView = d as BlackBoxView;
+            if (blackBoxView == null)
             {
                 return;
             }
 
-            sld.DateTimeValue = sld.DateTimeValue.Date.Add(sld.Value);
+            blackBoxView.DateTimeValue = blackBoxView.DateTimeValue.Date.Add(blackBoxView.Value);
         }
 
         public DateTime DateTimeValue
